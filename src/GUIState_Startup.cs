@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// Passes straight through: on its first update it moves to the main menu, so it is active for at
+/// most one frame of updates.
+/// </summary>
+public class GUIState_Startup : GUIState
+{
+    #region State
+
+    public override void OnEnterState(ObjectFSMState previousState)
+    {
+        base.OnEnterState(previousState);
+    }
+    
+    public override void OnExitState(ObjectFSMState nextState)
+    {
+        base.OnExitState(nextState);
+    }
+    
+    public override void Update()
+    {
+        base.Update();
+
+        fsm.SetState<GUIState_MenuMain>();
+    }
+	
+    #endregion
+}

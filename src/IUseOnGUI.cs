@@ -1,0 +1,8 @@
+/// <summary>
+/// Declaring OnGUI lets holders call it without knowing the concrete type.
+/// </summary>
+public interface IUseOnGUI  {
+	
+	void OnGUI ();
+	
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Center is 0; reordering changes the stored integer values.
+/// </summary>
+public enum TrackAttachmentPositionHorizontal {
+    Center,
+    Random,
+}

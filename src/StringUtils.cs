@@ -117,7 +117,7 @@ public class StringUtils
         if(timeSeconds > 0f)
             minutes = Mathf.FloorToInt(Mathf.Abs(timeSeconds) / 60f);
         else
-            minutes = Mathf.CeilToInt(Mathf.Abs(timeSeconds) / 60f);
+            minutes = Mathf.FloorToInt(Mathf.Abs(timeSeconds) / 60f);
 
         // Sign is printed once; minutes and seconds use absolute values, e.g. -75.5 gives
         // "-1:15.50".

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Xunit;
+
+public class ConfigTests
+{
+	[Fact]
+	public void ParseSkipsCommentsButKeepsSlashesInsideQuotes()
+	{
+		Dictionary<string, string> props = TextParser.Parse(
+			"// whole line comment\r\n" +
+			"SERVER_NAME \"My // server\" // trailing comment\n" +
+			"NOVALUE\n" +
+			"PORT 7100 // port");
+
+		Assert.Equal("My // server", props["SERVER_NAME"]);
+		Assert.Equal("7100", props["PORT"]);
+		Assert.Equal(2, props.Count);
+	}
+
+	[Fact]
+	public void ParseKeepsTheLastOfDuplicateKeysAndTurnsBackslashNIntoNewlines()
+	{
+		Dictionary<string, string> props = TextParser.Parse("MOTD first\nMOTD \"line1\\nline2\"");
+
+		Assert.Equal("line1\nline2", props["MOTD"]);
+	}
+
+	[Fact]
+	public void StartupOptionsSplitConfigArgumentIntoParserLines()
+	{
+		System.Type t = typeof(StartupOptions);
+		BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+		t.GetField("fakeArgs", flags).SetValue(null, new string[] { "-batchmode", "-config", "GAME_PORT 7100; SERVER_NAME \"a b\"" });
+		t.GetField("argsParsed", flags).SetValue(null, false);
+
+		Assert.True(StartupOptions.batchmode);
+		Dictionary<string, string> props = TextParser.Parse(StartupOptions.config);
+		Assert.Equal("7100", props["GAME_PORT"]);
+		Assert.Equal("a b", props["SERVER_NAME"]);
+	}
+}

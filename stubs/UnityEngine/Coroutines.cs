@@ -28,6 +28,12 @@ namespace UnityEngine
 
 		static void Step(Coroutine c)
 		{
+			MonoBehaviour owner = c.owner;
+			if (owner.destroyed || (owner.gameObject != null && !owner.gameObject.live))
+			{
+				Finish(c);
+				return;
+			}
 			bool more;
 			try
 			{

@@ -187,6 +187,7 @@ namespace UnityEngine
 			foreach (GameObject prefab in new List<GameObject>(prefabs.Values)) DestroyNow(prefab);
 			roots.Clear();
 			prefabs.Clear();
+			pendingDestroy.Clear();
 			Coroutines.Clear();
 		}
 

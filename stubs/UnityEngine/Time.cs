@@ -22,6 +22,7 @@ namespace UnityEngine
 			time = 0f;
 			fixedTime = 0f;
 			frameCount = 0;
+			fixedDeltaTime = 0.02f;
 		}
 	}
 }

@@ -94,7 +94,9 @@ namespace UnityEngine
 		// Called by the frame loop after each FixedUpdate: bodies move, then trigger messages go out.
 		internal static void Simulate(float step)
 		{
-			foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) body.Integrate(step);
+			Rigidbody[] bodies = Object.FindObjectsOfType<Rigidbody>();
+			foreach (Rigidbody body in bodies) body.Integrate(step);
+			if (bodies.Length == 0 && touching.Count == 0) return;
 
 			List<Collider> all = Colliders(~0);
 			List<(Collider, Collider)> now = new List<(Collider, Collider)>();

@@ -33,10 +33,20 @@ public class ConfigTests
 		BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
 		t.GetField("fakeArgs", flags).SetValue(null, new string[] { "-batchmode", "-config", "GAME_PORT 7100; SERVER_NAME \"a b\"" });
 		t.GetField("argsParsed", flags).SetValue(null, false);
-
-		Assert.True(StartupOptions.batchmode);
-		Dictionary<string, string> props = TextParser.Parse(StartupOptions.config);
-		Assert.Equal("7100", props["GAME_PORT"]);
-		Assert.Equal("a b", props["SERVER_NAME"]);
+		try
+		{
+			Assert.True(StartupOptions.batchmode);
+			Dictionary<string, string> props = TextParser.Parse(StartupOptions.config);
+			Assert.Equal("7100", props["GAME_PORT"]);
+			Assert.Equal("a b", props["SERVER_NAME"]);
+		}
+		finally
+		{
+			// Later tests see the test host's own command line again.
+			t.GetField("fakeArgs", flags).SetValue(null, new string[0]);
+			t.GetField("_batchmode", flags).SetValue(null, false);
+			t.GetField("_config", flags).SetValue(null, null);
+			t.GetField("argsParsed", flags).SetValue(null, false);
+		}
 	}
 }

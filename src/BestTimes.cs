@@ -3,12 +3,6 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Values match indexes into a track's medalTimes array, so the cast in GetMedal depends on this
-/// ordering.
-/// </summary>
-public enum MedalType {None=-1,  Bronze=0, Silver=1, Gold=2}
-
-/// <summary>
 /// Best times per track in a local file, loaded lazily on first access.
 /// </summary>
 public static class BestTimes {

@@ -62,7 +62,7 @@ public class CheckpointElement : uLink.MonoBehaviour {
     void OnServerEvent(StateEvent evt)
     {
         // server ready for race to start
-        if (evt.type == StateEvent.Type.ClassCreated && evt.content.Equals(typeof(GameStateServerRace).ToString()))
+        if (evt.type == StateEventType.StateChange && evt.content.Equals(typeof(GameStateServerRace).ToString()))
         {
             // Clearing when the race class is created lets each vehicle count every checkpoint
             // once per race.

@@ -66,7 +66,7 @@ public class CollectorGameMode : GameMode
 
     void OnServerEvent(StateEvent evt)
     {
-        if(evt.type==StateEvent.EventType.Enter && evt.content.Equals(typeof(GameStateServerEndGame).ToString()))
+        if(evt.type==StateEventType.StateChange && evt.content.Equals(typeof(GameStateServerEndGame).ToString()))
         {
            var ranking = Game.playerManager.GetRanking();
            

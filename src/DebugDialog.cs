@@ -31,7 +31,7 @@ public class DebugDialog : MonoBehaviour {
         foreach ( Player player in players )
         {
             // Integer Range excludes the maximum, giving 0 to 4.
-            player.info.score = Random.Range(0, 5);
+            player.info.SetScore(Random.Range(0, 5));
         }
     }
 
@@ -42,7 +42,7 @@ public class DebugDialog : MonoBehaviour {
         foreach ( Player player in players )
         {
             // Gives 0 to 48.
-            player.info.score = Random.Range(0, 49);
+            player.info.SetScore(Random.Range(0, 49));
         }
     }
 }

@@ -1,12 +1,6 @@
 using UnityEngine;
 using System;
 
-/// <summary>
-/// Stored by integer value in JSON and RPCs, so new entries go at the end.
-/// </summary>
-public enum EnvironmentObjectType {Tree, Rock, MidHill, BigHill, IceBerg, Mushroom, Cactus, BigTree, Jellyfish, Ufo, FireBackground, Fern, Shroom, Tent, Club, BigShroom, IceCondole, LowerIceCone, IceSpike, Stone, IceStone, Eye, MiniShroom, LargeSpikeCone, BigAlien, BigCactus, Torch, IceCondole2, MushroomHill, MushroomHill2, VolcanoHill, VolcanoHill2, IceHill1, IceHill2, IceHill3, BlackRock, MarsRock, HangingAlienTree, InvertHangingAlienTree, HangingMarsRock, HangingRock}
-public enum EnvironmentPositionType {Random, Edges}
-
 public class EnvironmentObject : uLink.MonoBehaviour {
 
 	public EnvironmentObjectData data { get; private set; }

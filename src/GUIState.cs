@@ -116,8 +116,8 @@ public class GUIState : ObjectFSMState
 	{
 		switch(e.type)
 		{
-			case StateEventType.Start:
-				// Start event content is a type name; an unknown name yields null and matches none
+			case StateEventType.StateChange:
+				// StateChange content is a type name; an unknown name yields null and matches none
 				// of the checks below.
 				OnServerStateChange(System.Type.GetType(e.content));
 				break;

@@ -114,9 +114,6 @@ public class MusicTrack : uLink.MonoBehaviour
 		{
 			switch (action)
 			{
-				case MusicTrackAction.None:
-					break;
-				
 				case MusicTrackAction.Play:
 					// delay is the time until the tick sounds, so the clip starts exactly on the
 					// beat or bar.

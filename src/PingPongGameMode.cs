@@ -43,15 +43,15 @@ public class PingPongGameMode : GameMode {
 		
 		// Global Timer source whenever timer is running
 		if (timer.isRunning) {
-			timerSource = GameMode.TimerSource.Global;
+			timerSource = TimerSource.Global;
 		} else {
-			timerSource = GameMode.TimerSource.None;
+			timerSource = TimerSource.None;
 		}
 	}
 	
 	void OnServerEvent (StateEvent evt) {
 		// Display winner if server stops game
-		if (evt.type == StateEventType.End && evt.content.Equals( typeof(GameStateServerEndGame).ToString() )) {
+		if (evt.type == StateEventType.StateChange && evt.content.Equals( typeof(GameStateServerEndGame).ToString() )) {
 			var ranking = Game.playerManager.GetRanking();
 			
 			foreach (var player in Game.playerManager.localPlayers) {

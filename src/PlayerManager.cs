@@ -14,8 +14,8 @@ public class PlayerManager : uLink.MonoBehaviour
 	public event PlayerEvent OnOwnPlayerAdd;
 	public event PlayerEvent OnPlayerRemove;
 
-	public event Player.PlayerEvent OnAvatarSpawn;
-	public event Player.PlayerEvent OnAvatarDestroy;
+	public event PlayerEvent OnAvatarSpawn;
+	public event PlayerEvent OnAvatarDestroy;
 	
 	public string[] nicknames;
 	

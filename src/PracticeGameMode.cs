@@ -18,7 +18,7 @@ public class PracticeGameMode : GameMode
 	
 	void Awake () {
 		serverClass = typeof(PracticeGameModeServer);
-		timerSource = GameMode.TimerSource.Player;
+		timerSource = TimerSource.Player;
 	}
 
 	void Start () {

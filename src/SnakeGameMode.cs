@@ -34,7 +34,7 @@ public class SnakeGameMode : GameMode {
 	
 	void OnServerEvent (StateEvent evt) {
 		// Display winner if server stops game
-		if (evt.type == StateEventType.End && evt.content.Equals( typeof(GameStateServerEndGame).ToString() )) {
+		if (evt.type == StateEventType.StateChange && evt.content.Equals( typeof(GameStateServerEndGame).ToString() )) {
 			var ranking = Game.playerManager.GetRanking();
 			
 			foreach (var player in Game.playerManager.localPlayers) {

@@ -288,11 +288,11 @@ public class StateManager : uLink.MonoBehaviour {
 		StateEvent evt = new StateEvent((StateEventType)eventType, content);
 
 		// Directly check for countdown state
-		if (evt.type == StateEventType.StateSet && evt.content.Equals(typeof(GameStateServerRaceCountdown).ToString()))
+		if (evt.type == StateEventType.StateChange && evt.content.Equals(typeof(GameStateServerRaceCountdown).ToString()))
 			HasCountdownStarted = true;
 
 		// Directly check for cleanup state
-		if (evt.type == StateEventType.StateSet && evt.content.Equals(typeof(GameStateServerCleanup).ToString()))
+		if (evt.type == StateEventType.StateChange && evt.content.Equals(typeof(GameStateServerCleanup).ToString()))
 			HasCountdownStarted = false;
 
 		string content_string = string.Empty;

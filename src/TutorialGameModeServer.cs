@@ -163,7 +163,7 @@ public class TutorialGameModeServer : GameModeServer
 			yield return 0;
 		}
 
-		Display.cameraManager.ShowMainCamera();
+		Display.cameraManager.ShowMainCamera(true);
 
 		yield return new WaitForSeconds(3);
 
@@ -257,7 +257,7 @@ public class TutorialGameModeServer : GameModeServer
 			yield return 0;
 		}
 
-		Display.cameraManager.ShowMainCamera();
+		Display.cameraManager.ShowMainCamera(true);
 
 		yield return new WaitForSeconds(3);
 

@@ -1,0 +1,5 @@
+// Stand-in for the namespace "setup" that GUIManager.cs imports and uses nothing from.
+namespace setup
+{
+	internal class Unused { }
+}

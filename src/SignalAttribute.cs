@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a method that a Signal may call.
+/// </summary>
+[System.AttributeUsage(System.AttributeTargets.Method)]
+public class SignalAttribute : System.Attribute {
+}

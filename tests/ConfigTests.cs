@@ -49,4 +49,29 @@ public class ConfigTests
 			t.GetField("argsParsed", flags).SetValue(null, false);
 		}
 	}
+
+	[Fact]
+	public void ConfigLineOverridesTheSettingsFileKeyByKey()
+	{
+		System.Type t = typeof(StartupOptions);
+		BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+		FieldInfo data = typeof(GameConfig).GetField("_data", flags);
+		t.GetField("fakeArgs", flags).SetValue(null, new string[] { "-config", "SERVER_LISTENPORT_START 7200;SERVER_AUTOSTART_LAN true" });
+		t.GetField("argsParsed", flags).SetValue(null, false);
+		data.SetValue(null, null);
+		try
+		{
+			Assert.Equal(7200, GameConfig.defaultServerPortStart);
+			Assert.True(GameConfig.autostartLanServer);
+			Assert.Equal(7104, GameConfig.defaultServerPortEnd);
+			Assert.Equal("127.0.0.1:7050", GameConfig.masterServerStaticAddress);
+		}
+		finally
+		{
+			t.GetField("fakeArgs", flags).SetValue(null, new string[0]);
+			t.GetField("_config", flags).SetValue(null, null);
+			t.GetField("argsParsed", flags).SetValue(null, false);
+			data.SetValue(null, null);
+		}
+	}
 }

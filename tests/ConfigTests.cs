@@ -64,7 +64,7 @@ public class ConfigTests
 			Assert.Equal(7200, GameConfig.defaultServerPortStart);
 			Assert.True(GameConfig.autostartLanServer);
 			Assert.Equal(7104, GameConfig.defaultServerPortEnd);
-			Assert.Equal("127.0.0.1:7050", GameConfig.masterServerStaticAddress);
+			Assert.Equal("127.0.0.1:7100", GameConfig.masterServerStaticAddress);
 		}
 		finally
 		{

@@ -11,10 +11,11 @@ public class Signal {
 	public GameObject target;
 	public string method;
 
-	private System.Type argumentType;
-
+	/// <summary>
+	/// Invoke passes an argument of argumentType; a method's parameter is matched against the
+	/// argument itself, since copies made by Instantiate hold only target and method.
+	/// </summary>
 	public Signal(System.Type argumentType) {
-		this.argumentType = argumentType;
 	}
 
 	public void Invoke(object argument) {
@@ -29,7 +30,7 @@ public class Signal {
 					ParameterInfo[] parameters = info.GetParameters();
 					if(parameters.Length == 0) {
 						info.Invoke(component, null);
-					} else if(parameters.Length == 1 && parameters[0].ParameterType.IsAssignableFrom(argumentType)) {
+					} else if(parameters.Length == 1 && parameters[0].ParameterType.IsInstanceOfType(argument)) {
 						info.Invoke(component, new object[] { argument });
 					}
 					return;

@@ -86,7 +86,11 @@ namespace UnityEngine
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return new List<Object>(Scene.FindActive(type)).ToArray();
+			// An array of the asked type, as the engine gives, so "as T[]" works on it.
+			List<Object> found = new List<Object>(Scene.FindActive(type));
+			Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(result);
+			return result;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

@@ -21,9 +21,6 @@ public class TrackElementPrefabData : TrackElementData {
 		TrackPrefabDefinition prefab = Track.definitions.GetPrefab(type);
 		startShape = prefab.startShape;
 		endShape = prefab.endShape;
-		// This list is the prefab definition's own instance, so the AddRange below also adds the
-		// extra attachments to it.
-		this.attachments = prefab.attachments;
 		if(attachments != null)
 		this.attachments.AddRange(attachments);
 	}

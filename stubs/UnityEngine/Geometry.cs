@@ -66,6 +66,7 @@ namespace UnityEngine
 
 		internal static Bounds BoundsOf(Vector3[] points)
 		{
+			if (points.Length == 0) return new Bounds();
 			Bounds b = new Bounds(points[0], Vector3.zero);
 			foreach (Vector3 p in points) b.Encapsulate(p);
 			return b;

@@ -51,6 +51,7 @@ namespace UnityEngine
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
 			Input.BeginFrame();
+			Time.StartFrame();
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
 			{
 				Time.fixedTime += Time.fixedDeltaTime;

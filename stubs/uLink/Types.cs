@@ -1,5 +1,6 @@
 // Stand-in for uLink (networking library): the value types and enums the scripts use.
 using System;
+using System.Net;
 
 namespace uLink
 {
@@ -22,9 +23,23 @@ namespace uLink
 		public static NetworkPlayer unassigned { get { return new NetworkPlayer(-1); } }
 		public static NetworkPlayer server { get { return new NetworkPlayer(0); } }
 
-		// This machine's peers only in this step: the server and this process itself.
-		public string ipAddress { get { return "127.0.0.1"; } }
-		public int port { get { return Network.listenPort; } }
+		// The far end of the connection to that player; this peer itself is at its loopback address.
+		public string ipAddress
+		{
+			get
+			{
+				IPEndPoint remote = Network.EndPointOf(this);
+				return remote != null ? remote.Address.ToString() : IPAddress.Loopback.ToString();
+			}
+		}
+		public int port
+		{
+			get
+			{
+				IPEndPoint remote = Network.EndPointOf(this);
+				return remote != null ? remote.Port : Network.listenPort;
+			}
+		}
 
 		public static bool operator ==(NetworkPlayer lhs, NetworkPlayer rhs) { return lhs.id == rhs.id; }
 		public static bool operator !=(NetworkPlayer lhs, NetworkPlayer rhs) { return lhs.id != rhs.id; }

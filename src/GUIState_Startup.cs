@@ -22,7 +22,9 @@ public class GUIState_Startup : GUIState
     {
         base.Update();
 
-        fsm.SetState<GUIState_MenuMain>();
+        // A headless server stays here: the main menu would clean up the server it hosts.
+        if (!StartupOptions.batchmode)
+            fsm.SetState<GUIState_MenuMain>();
     }
 	
     #endregion

@@ -1,0 +1,132 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class TrackTests
+{
+	public TrackTests()
+	{
+		TrackScene.Build();
+		EngineStandIn.persistentDataPath = Path.Combine(Path.GetTempPath(), "track-tests");
+	}
+
+	static void LoadAndWait(System.Action load)
+	{
+		load();
+		for (int i = 0; i < 200 && TrackLoadManager.isLoading; i++)
+			EngineStandIn.Frame(0.1f);
+		Assert.False(TrackLoadManager.isLoading);
+	}
+
+	[Fact]
+	public void GeneratedRequestIsBuiltOnFromTheEndOfThePreviousElement()
+	{
+		Track.builder.CreateStart();
+		Track.queue.RequestGenerated(0.4f, 0, 0, 100);
+		TrackScene.BuildQueued();
+
+		Assert.Equal(2, Track.manager.trackElementCount);
+		TrackElement first = Track.manager.firstElement, second = Track.manager.lastElement;
+		Assert.True(Vector3.Distance(first.endPoint.position, second.transform.position) < 0.01f);
+		Assert.True(Vector3.Angle(first.endPoint.forward, second.transform.forward) < 0.1f);
+		// A curve of 0.4 degrees per unit over 100 units turns the end 40 degrees to the right.
+		Assert.Equal(40f, Vector3.Angle(second.transform.forward, second.endPoint.forward), 0);
+		Assert.True(Vector3.Dot(second.endPoint.position - second.transform.position, second.transform.right) > 10f);
+		Assert.Equal(100f, second.sectionsLineLength, 0);
+		Assert.True(first.HasAttachment(TrackAttachmentType.StartCap));
+	}
+
+	[Fact]
+	public void BlockedRequestIsBridgedWithCorrectedGapPieces()
+	{
+		Track.builder.CreateStart();
+		TrackScene.BuildQueued();
+		GameObject wall = new GameObject("Wall", typeof(BoxCollider));
+		wall.GetComponent<BoxCollider>().size = new Vector3(200, 200, 40);
+		wall.transform.position = Track.end.transform.position + Track.end.transform.forward * 80;
+
+		Track.queue.RequestGenerated(0, 0, 0, 100);
+		EngineStandIn.Frame(0.1f);
+
+		List<TrackRequest> rest = Track.queue.requestQueue;
+		Assert.Equal(3, rest.Count);
+		Assert.All(rest, request => Assert.True((request as DynamicTrackRequest).isCorrected));
+		Assert.Equal(TrackShapeType.Gap, (rest[0] as GeneratedTrackRequest).shape);
+		TrackScene.BuildQueued();
+
+		TrackElement gapStart = Track.manager.trackElements[1];
+		Assert.Equal(TrackPrefabType.GapStart, (gapStart.trackData as TrackElementPrefabData).prefabType);
+		Assert.Equal(TrackShapeType.Gap, Track.manager.trackElements[2].trackData.startShape);
+		Assert.Equal(TrackPrefabType.GapEnd, (Track.manager.trackElements[3].trackData as TrackElementPrefabData).prefabType);
+		// The gap reaches past the wall.
+		float wallEnd = Vector3.Dot(wall.transform.position - gapStart.transform.position, gapStart.transform.forward) + 20;
+		Assert.True(Vector3.Dot(Track.manager.trackElements[3].transform.position - gapStart.transform.position, gapStart.transform.forward) > wallEnd);
+	}
+
+	[Fact]
+	public void ShapeChangeIsBuiltThroughItsChangerAndNothingPastAPause()
+	{
+		Track.builder.CreateStart();
+		Track.queue.RequestShapeChange(TrackShapeType.MediumWall);
+		Track.queue.RequestGenerated(0, 0, 0, 100);
+		Track.queue.RequestPause();
+		Track.queue.RequestGenerated(0, 0, 0, 100);
+		for (int i = 0; i < 60; i++)
+			EngineStandIn.Frame(0.1f);
+
+		Assert.Equal(3, Track.manager.trackElementCount);
+		Assert.Equal(TrackPrefabType.DefaultToWall, (Track.manager.trackElements[1].trackData as TrackElementPrefabData).prefabType);
+		Assert.Equal(TrackShapeType.MediumWall, Track.manager.lastElement.trackData.startShape);
+		Assert.Single(Track.queue.requestQueue);
+	}
+
+	[Fact]
+	public void WrittenTrackLoadsBackWithItsElementsRocksAndMedalTimes()
+	{
+		Track.builder.CreateStart();
+		Track.queue.RequestGenerated(-0.4f, 0.2f, 0, 150, new List<TrackAttachmentType>() { TrackAttachmentType.Checkpoint });
+		TrackScene.BuildQueued();
+		Track.environment.CreateObject(EnvironmentObjectType.Rock, new Vector3(100, -50, 100), Quaternion.Euler(0, 30, 0), Vector3.one * 2);
+		TrackData data = TrackLoadManager.GetCurrentSceneData();
+		data.medalTimes = new float[] { 40, 30, 20 };
+		TrackLoadManager.WriteToFile("mine", data, null);
+		Assert.True(TrackLoadManager.TrackExists("mine"));
+		Vector3 endBefore = Track.end.transform.position;
+
+		TrackLoadManager.ClearScene(null);
+		EngineStandIn.Frame(0.1f);
+		Assert.Equal(0, Track.manager.trackElementCount);
+		LoadAndWait(() => TrackLoadManager.LoadFromFile("mine", null));
+
+		Assert.Equal("mine", TrackLoadManager.loadedTrackName);
+		Assert.Equal(new float[] { 40, 30, 20 }, TrackLoadManager.GetLoadedTrack().medalTimes);
+		Assert.Equal(2, Track.manager.trackElementCount);
+		TrackElementGeneratedData second = Track.manager.lastElement.trackData as TrackElementGeneratedData;
+		Assert.Equal(new float[] { -0.4f, 0.2f, 0, 150 }, new float[] { second.angle, second.slope, second.torque, second.length });
+		Assert.True(Track.manager.lastElement.HasAttachment(TrackAttachmentType.Checkpoint));
+		Assert.True(Vector3.Distance(endBefore, Track.end.transform.position) < 0.01f);
+		EnvironmentObject rock = Assert.Single(Track.environment.objects);
+		Assert.Equal(EnvironmentObjectType.Rock, rock.data.type);
+		Assert.True(Vector3.Distance(new Vector3(100, -50, 100), rock.transform.position) < 0.01f);
+		Assert.Equal(Vector3.one * 2, rock.transform.localScale);
+	}
+
+	[Fact]
+	public void PracticeTracksLoadInTurnAndTheLastHasNoNext()
+	{
+		string[] names = TrackLoadManager.GetTrackNames();
+		Assert.True(names.Length >= 2);
+		for (int i = 0; i < names.Length; i++)
+		{
+			LoadAndWait(() => TrackLoadManager.LoadFromResources(names[i]));
+			float[] medals = TrackLoadManager.GetDataFromResources(names[i]).medalTimes;
+			Assert.True(medals[0] > medals[1] && medals[1] > medals[2]);
+			Assert.True(Track.manager.lastElement.HasAttachment(TrackAttachmentType.Checkpoint));
+			Assert.Equal(i + 1 < names.Length ? names[i + 1] : null, TrackLoadManager.GetNextTrackName());
+		}
+
+		LoadAndWait(() => TrackLoadManager.LoadFromResources("tutorial_fly"));
+		Assert.Null(TrackLoadManager.GetNextTrackName());
+	}
+}

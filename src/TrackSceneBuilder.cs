@@ -43,7 +43,7 @@ public static class TrackSceneBuilder
 		TrackGenerateSettings settings = generator.gameTrackPrefab.AddComponent<TrackGenerateSettings>();
 		settings.randomPrefabs = new TrackPrefabType[0];
 		settings.randomAttachments = new TrackAttachmentType[0];
-		settings.randomShapes = new TrackShapeType[] { TrackShapeType.Medium, TrackShapeType.MediumWall };
+		settings.randomShapes = new TrackShapeType[] { TrackShapeType.Medium, TrackShapeType.MediumWall, TrackShapeType.MediumWallWithAttachments };
 
 		TrackEnvironment environment = SceneBuilder.Child<TrackEnvironment>(track, "Environment");
 		Rock(environment.gameObject);
@@ -112,18 +112,22 @@ public static class TrackSceneBuilder
 
 	/// <summary>
 	/// Plain road shapes as the track files were written with: 15 either side of the centre line,
-	/// bends from 5, sharp bends from 10.
+	/// bends from 5, sharp bends from 10. Buttons activate as they spawn, so only the shape named
+	/// for its attachments carries them.
 	/// </summary>
 	static void Definitions(GameObject track)
 	{
 		definitions = SceneBuilder.Child<TrackDefinitions>(track, "Definitions").gameObject;
-		Shape(TrackShapeType.Medium, true).attachments.Add(TrackAttachmentType.ButtonCenter);
+		Shape(TrackShapeType.Medium, true);
 		Shape(TrackShapeType.MediumWall, true);
+		Shape(TrackShapeType.MediumWallWithAttachments, true).attachments.Add(TrackAttachmentType.ButtonCenter);
 		Shape(TrackShapeType.Gap, false);
 		Prefab(TrackPrefabType.GapStart, TrackShapeType.Undefined, TrackShapeType.Gap);
 		Prefab(TrackPrefabType.GapEnd, TrackShapeType.Undefined, TrackShapeType.Undefined);
 		Prefab(TrackPrefabType.DefaultToWall, TrackShapeType.Medium, TrackShapeType.MediumWall);
 		Prefab(TrackPrefabType.WallToDefault, TrackShapeType.MediumWall, TrackShapeType.Medium);
+		Prefab(TrackPrefabType.DefaultToWallWithAttachments, TrackShapeType.Medium, TrackShapeType.MediumWallWithAttachments);
+		Prefab(TrackPrefabType.WallWithAttachmentsToDefault, TrackShapeType.MediumWallWithAttachments, TrackShapeType.Medium);
 
 		Attachment(TrackAttachmentType.StartCap, TrackAttachmentPosition.Start);
 		Attachment(TrackAttachmentType.StartLights, TrackAttachmentPosition.Start);

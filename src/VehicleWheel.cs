@@ -33,12 +33,13 @@ public class VehicleWheel : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The ray starts one radius above the suspension's top, so a wheel pressed into the ground
-	/// still finds it; triggers and the vehicle's own colliders are passed through.
+	/// The ray starts above the suspension's top by a radius and the fall of one step, so a wheel
+	/// pressed into the ground still finds it; triggers and the vehicle's own colliders are passed
+	/// through.
 	/// </summary>
 	internal void UpdateContact () {
 		Rigidbody body = wheelCollider.attachedRigidbody;
-		float margin = wheelCollider.radius;
+		float margin = wheelCollider.radius + Mathf.Max(0, -Vector3.Dot(body.velocity, transform.up)) * Time.fixedDeltaTime;
 		float length = margin + wheelCollider.radius + wheelCollider.suspensionDistance;
 		Vector3 down = -transform.up;
 		Vector3 origin = transform.position - down * margin;

@@ -9,6 +9,8 @@ public class GuiTests
 	class Screen : ObjectFSMState
 	{
 		[Signal] void OnButtonPressed_Back() { calls.Add("back"); }
+		// An overload that is no signal, as TrackEditorMenuDialog has beside its Save signal.
+		void OnButtonPressed_Back(int times) { calls.Add("overload"); }
 		[Signal] void OnButtonPressed_Join(GUIItem item) { calls.Add("join " + item.name); }
 		void OnButtonPressed_Hidden() { calls.Add("hidden"); }
 	}

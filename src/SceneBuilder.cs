@@ -52,8 +52,7 @@ public static class SceneBuilder
 	/// </summary>
 	public static LocalizedText Text(GameObject parent, string name, string stringId = "")
 	{
-		Child<tk2dTextMesh>(parent, name);
-		LocalizedText text = parent.transform.Find(name).gameObject.AddComponent<LocalizedText>();
+		LocalizedText text = Child<tk2dTextMesh>(parent, name).gameObject.AddComponent<LocalizedText>();
 		text.stringId = stringId;
 		return text;
 	}

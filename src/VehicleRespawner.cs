@@ -55,19 +55,21 @@ public class VehicleRespawner : uLink.MonoBehaviour {
 	/// At the spawn point of the player's place among all players.
 	/// </summary>
 	public void Respawn (TrackElement element) {
+		if (!element)
+			return;
 		Transform[] points = element.spawn.spawnPoints;
 		int place = vehicle.player && Game.playerManager ? Mathf.Max(0, Game.playerManager.players.IndexOf(vehicle.player)) : 0;
 		Respawn(points[place % points.Length].position, points[place % points.Length].rotation);
 	}
 
 	/// <summary>
-	/// Online the vehicle's owner moves it.
+	/// Online the vehicle's owner moves it, asked by the server; other peers follow its state.
 	/// </summary>
 	public void Respawn (Vector3 position, Quaternion rotation) {
-		if (uLink.Network.peerType != uLink.NetworkPeerType.Disconnected && !networkView.isMine)
-			networkView.RPC("Respawn_RPC", networkView.owner, position, rotation);
-		else
+		if (uLink.Network.peerType == uLink.NetworkPeerType.Disconnected || networkView.isMine)
 			Respawn_RPC(position, rotation);
+		else if (uLink.Network.isServer)
+			networkView.RPC("Respawn_RPC", networkView.owner, position, rotation);
 	}
 
 	[RPC]

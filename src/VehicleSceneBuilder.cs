@@ -13,6 +13,7 @@ public static class VehicleSceneBuilder
 		prefab.AddComponent<Rigidbody>().mass = 1000;
 		prefab.AddComponent<ConstantForce>();
 		prefab.AddComponent<uLink.NetworkView>();
+		prefab.AddComponent<NetworkRigidbodyInterpolation>();
 		prefab.AddComponent<Vehicle>().type = VehicleType.Default;
 
 		BoxCollider chassis = SceneBuilder.Child<BoxCollider>(SceneBuilder.Child<Transform>(prefab, "Body").gameObject, "Chassis");

@@ -21,7 +21,8 @@ namespace uLink
 			this.player = player;
 			client.NoDelay = true;
 			stream = client.GetStream();
-			remote = (IPEndPoint)client.Client.RemoteEndPoint;
+			IPEndPoint endPoint = (IPEndPoint)client.Client.RemoteEndPoint;
+			remote = new IPEndPoint(endPoint.Address.IsIPv4MappedToIPv6 ? endPoint.Address.MapToIPv4() : endPoint.Address, endPoint.Port);
 			new Thread(() => ReadFrames(received, lost)) { IsBackground = true, Name = "uLink " + remote }.Start();
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -44,6 +45,25 @@ public class NetworkTests : IDisposable
 		Assert.Equal(0f, timer.currentTime);
 	}
 
+	// Track pieces go to clients through the codecs SerializationHelper registers: every field,
+	// of either kind of piece, comes back in order.
+	[Fact]
+	public void TrackElementDataComesBackFromABitStream()
+	{
+		SerializationHelper.Init();
+		TrackElementData[] pieces =
+		{
+			new TrackElementGeneratedData(15f, -4f, 2f, 250f, TrackShapeType.MediumWall, new Vector3(1, 2, 3), Quaternion.Euler(0, 90, 10), TrackDirection.Backward,
+				new List<TrackAttachmentType> { TrackAttachmentType.Tunnel, TrackAttachmentType.ObstacleRight }),
+			new TrackElementPrefabData { prefabType = TrackPrefabType.Looping, startShape = TrackShapeType.Medium, endShape = TrackShapeType.Gap, position = new Vector3(-5, 0, 40), direction = TrackDirection.Forward, hasPillar = true },
+		};
+		uLink.BitStream stream = new uLink.BitStream(false);
+		foreach (TrackElementData piece in pieces)
+			stream.Write(piece);
+		foreach (TrackElementData piece in pieces)
+			Assert.Equal(Jboy.Json.Serialize(piece), Jboy.Json.Serialize(stream.Read<TrackElementData>()));
+	}
+
 	// Each peer is the game in a load context of its own: its own engine and its own uLink.
 	class PeerContext : AssemblyLoadContext
 	{
@@ -65,41 +85,46 @@ public class NetworkTests : IDisposable
 		public object Call(string method, params object[] args) { return scene.GetMethod(method).Invoke(null, args); }
 	}
 
-	// What each peer runs in its own context.
+	// What each peer runs in its own context: the scene the program builds, a server on a free port.
 	public static class PeerScene
 	{
-		static ChatManager chat;
-		static GameObject timerPrefab;
-
 		public static void Build()
 		{
-			chat = new GameObject("Chat", typeof(uLink.NetworkView), typeof(ChatManager)).GetComponent<ChatManager>();
-			timerPrefab = EngineStandIn.MakePrefab("Timer");
-			timerPrefab.AddComponent<uLink.NetworkView>();
-			timerPrefab.AddComponent<Timer>().startTime = 100f;
+			typeof(StartupOptions).GetField("fakeArgs", BindingFlags.NonPublic | BindingFlags.Static)
+				.SetValue(null, new[] { "-config", "SERVER_LISTENPORT_START 0;SERVER_LISTENPORT_END 0" });
+			EngineStandIn.persistentDataPath = Path.Combine(Path.GetTempPath(), "network-tests");
+			SceneBuilder.Build();
 		}
 
-		public static int Serve()
+		// Play > LAN > Host.
+		public static void Host()
 		{
-			uLink.Network.InitializeServer(4, 0);
-			return uLink.Network.listenPort;
+			GUIState_MenuEnterRace state = Display.gui.fsm.SetState<GUIState_MenuEnterRace>();
+			state.StartCoroutine(state.StartLan_Coroutine());
 		}
 
-		public static void Join(int port) { uLink.Network.Connect(IPAddress.Loopback.ToString(), port); }
-		public static void Frame() { EngineStandIn.Frame(0.02f); }
-		public static bool IsConnected() { return uLink.Network.status == uLink.NetworkStatus.Connected; }
-		public static void Say(string text) { chat.Send(text); }
-		public static string Heard() { return string.Join(",", chat.messages.ConvertAll(m => m.sender + ":" + m.text)); }
-
-		public static void StartTimer()
+		public static int Port() { return uLink.Network.isServer ? uLink.Network.listenPort : 0; }
+		public static void Join(int port) { Game.network.Connect(IPAddress.Loopback.ToString(), port); }
+		public static void Frame() { EngineStandIn.Frame(0.1f); }
+		public static string State()
 		{
-			uLink.Network.Instantiate(timerPrefab, Vector3.zero, Quaternion.identity, 0).GetComponent<Timer>().RewindAndStart();
+			FSM fsm = Game.stateManager.fsm;
+			return (fsm && fsm.currentState ? fsm.currentState.GetType().Name : "") + " " + (Game.gameModeManager.currentMode ? Game.gameModeManager.currentMode.type : GameModeType.None);
 		}
 
-		public static string Timers()
+		public static void PickMode() { Game.gameModeManager.SetGameMode(GameModeType.Snake); }
+		public static void Say(string text) { Game.chat.Send(text); }
+		public static string Me() { return uLink.Network.player.ToString(); }
+		public static string Heard() { return string.Join(",", Game.chat.messages.ConvertAll(m => m.sender + ":" + m.text)); }
+
+		public static string Players()
 		{
-			Timer timer = UnityEngine.Object.FindObjectOfType<Timer>();
-			return timer ? timer.GetComponent<uLink.NetworkView>().viewID + " running " + timer.isRunning : "none";
+			return Game.playerManager.players.Count + " players, own " + (Game.playerManager.ownPlayer ? Game.playerManager.ownPlayer.networkView.viewID.ToString() : "none");
+		}
+
+		public static string Track()
+		{
+			return string.Join(";", global::Track.manager.trackElements.ConvertAll(e => e.networkView.viewID + " " + e.trackData.GetType().Name + " " + e.trackData.position + " " + e.trackData.endShape));
 		}
 	}
 
@@ -113,23 +138,26 @@ public class NetworkTests : IDisposable
 		}
 	}
 
+	// A host, a client that makes it restart and pick a mode, a late joiner that gets the buffered
+	// players, mode and track pieces (TrackElementData through its BitStream codec).
 	[Fact]
-	public void ServerAndClientExchangeRPCsAndInstantiatesAndALateJoinerGetsTheBufferedOnes()
+	public void HostAndClientExchangeRPCsAndInstantiatesAndALateJoinerGetsTheBufferedOnes()
 	{
-		Peer server = new Peer(), client = new Peer(), late = new Peer();
-		int port = (int)server.Call("Serve");
+		Peer host = new Peer(), client = new Peer(), late = new Peer();
+		host.Call("Host");
+		RunUntil(() => ((string)host.Call("State")).EndsWith("WaitingForPlayers"), host);
+		int port = (int)host.Call("Port");
 		client.Call("Join", port);
-		RunUntil(() => (bool)client.Call("IsConnected"), server, client);
+		RunUntil(() => (string)host.Call("State") == "GameStateServerWaitingForGameMode None" && ((string)client.Call("Players")).StartsWith("2 players, own ViewID"), host, client);
 
-		server.Call("StartTimer");
+		host.Call("PickMode");
 		client.Call("Say", "hello");
-		RunUntil(() => (string)server.Call("Heard") != "", server, client);
-		Assert.Equal("1:hello", server.Call("Heard"));
+		RunUntil(() => (string)host.Call("Track") != "" && (string)client.Call("Track") == (string)host.Call("Track") && (string)host.Call("Heard") != "", host, client);
+		Assert.Equal("1:hello", host.Call("Heard"));
 		Assert.Equal("1:hello", client.Call("Heard"));
-		Assert.Equal(server.Call("Timers"), client.Call("Timers"));
+		Assert.Equal("1", client.Call("Me"));
 
 		late.Call("Join", port);
-		RunUntil(() => (string)late.Call("Timers") != "none", server, client, late);
-		Assert.Equal(server.Call("Timers"), late.Call("Timers"));
+		RunUntil(() => ((string)late.Call("Players")).StartsWith("3 players, own") && (string)late.Call("Track") == (string)host.Call("Track"), host, client, late);
 	}
 }

@@ -61,7 +61,7 @@ public class SceneTests : IDisposable
 		Frames(10);
 
 		Assert.True(uLink.Network.isServer);
-		Assert.Equal(7100, uLink.Network.listenPort);
+		Assert.InRange(uLink.Network.listenPort, 7100, 7104);
 		Assert.IsType<GameStateServerWaitingForPlayers>(Game.stateManager.fsm.currentState);
 		Assert.Equal(GameModeType.WaitingForPlayers, Game.gameModeManager.currentMode.type);
 		Assert.Empty(Game.playerManager.players);

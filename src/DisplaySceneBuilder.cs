@@ -44,6 +44,7 @@ public static class DisplaySceneBuilder
 		gameCamera.skyboxCenter = SceneBuilder.Child<Transform>(go, "SkyboxCenter");
 
 		Camera camera = SceneBuilder.Child<Camera>(go, "Camera");
+		camera.tag = "MainCamera";
 		foreach (System.Type type in new System.Type[] { typeof(AudioListener), typeof(SSAOEffect), typeof(AmplifyMotionEffect), typeof(LineRenderCamera), typeof(ScreenshotCamera) })
 			camera.gameObject.AddComponent(type);
 

@@ -164,9 +164,7 @@ public class Screenshot : MonoBehaviour {
         if (shotPath == null) {
             switch (shotDestination) {
             case SaveLocation.SameAsApplication:
-                // An empty base makes the path "/Screenshots", which starts at the root of the
-                // current drive or file system.
-                shotPath = string.Empty;
+                shotPath = ".";
                 break;
             case SaveLocation.Desktop:
                 shotPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);

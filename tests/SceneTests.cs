@@ -25,7 +25,7 @@ public class SceneTests : IDisposable
 	/// <summary>
 	/// As if the program had been started with these arguments.
 	/// </summary>
-	static void CommandLine(params string[] args)
+	internal static void CommandLine(params string[] args)
 	{
 		typeof(StartupOptions).GetField("fakeArgs", statics).SetValue(null, args);
 		typeof(StartupOptions).GetField("_batchmode", statics).SetValue(null, false);
@@ -34,7 +34,7 @@ public class SceneTests : IDisposable
 		typeof(GameConfig).GetField("_data", statics).SetValue(null, null);
 	}
 
-	static void Frames(int count)
+	internal static void Frames(int count)
 	{
 		for (int i = 0; i < count; i++)
 			EngineStandIn.Frame(0.1f);
@@ -47,6 +47,7 @@ public class SceneTests : IDisposable
 		Frames(3);
 		Assert.IsType<GUIState_MenuMain>(Display.gui.fsm.currentState);
 		Assert.IsType<GameStateMenu>(Game.stateManager.fsm.currentState);
+		Assert.False(Steamworks.Initialized);
 
 		EngineStandIn.FeedInput("Return");
 		Frames(2);

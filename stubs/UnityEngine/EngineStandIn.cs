@@ -1,6 +1,6 @@
 // Stand-in only: what Unity's player and editor do outside the scripts. None of this is Unity API.
 //   Run()                       runs frames until Application.Quit, paced at Application.targetFrameRate (60 when unset),
-//                               reading input lines from standard input.
+//                               reading input lines from standard input; Ctrl+C closes the window (Application.Quit).
 //   Frame(deltaTime)            runs exactly one frame of that length (tests); false once the application has quit.
 //   Reset()                     an empty scene (tests): destroys every object, clears time, input, prefabs and quit.
 //   MakePrefab(name)            a GameObject kept out of the scene: none of its scripts run, FindObjectOfType does not
@@ -28,6 +28,7 @@ namespace UnityEngine
 		public static void Run()
 		{
 			Input.StartReader();
+			System.Console.CancelKeyPress += (sender, e) => { e.Cancel = true; Application.Quit(); };
 			Stopwatch clock = Stopwatch.StartNew();
 			double last = 0, next = 0;
 			float dt = 1f / 60f;

@@ -1,11 +1,16 @@
-// Stand-in for UnityEngine.Screen, Resolution, QualitySettings and RenderSettings (Unity 4): remembered values only.
+// Stand-in for UnityEngine.Screen, Resolution, QualitySettings and RenderSettings (Unity 4): remembered values only;
+// resolution, fullscreen and quality level are kept in PlayerPrefs between runs, as the player keeps them.
 namespace UnityEngine
 {
 	public static partial class Screen
 	{
-		public static int width { get; private set; } = 1280;
-		public static int height { get; private set; } = 720;
-		public static bool fullScreen { get; set; }
+		public static int width { get { return PlayerPrefs.GetInt("Screenmanager Resolution Width", 1280); } }
+		public static int height { get { return PlayerPrefs.GetInt("Screenmanager Resolution Height", 720); } }
+		public static bool fullScreen
+		{
+			get { return PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode", 0) == 1; }
+			set { PlayerPrefs.SetInt("Screenmanager Is Fullscreen mode", value ? 1 : 0); }
+		}
 		public static bool showCursor { get; set; } = true;
 
 		public static Resolution[] resolutions
@@ -18,8 +23,8 @@ namespace UnityEngine
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
-			Screen.width = width;
-			Screen.height = height;
+			PlayerPrefs.SetInt("Screenmanager Resolution Width", width);
+			PlayerPrefs.SetInt("Screenmanager Resolution Height", height);
 			fullScreen = fullscreen;
 		}
 	}
@@ -40,15 +45,13 @@ namespace UnityEngine
 
 	public static partial class QualitySettings
 	{
-		static int level = 3;
-
 		public static string[] names { get { return new string[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
 		public static int antiAliasing { get { return 0; } }
 
-		public static int GetQualityLevel() { return level; }
-		public static void SetQualityLevel(int index) { level = Mathf.Clamp(index, 0, names.Length - 1); }
-		public static void IncreaseLevel() { SetQualityLevel(level + 1); }
-		public static void DecreaseLevel() { SetQualityLevel(level - 1); }
+		public static int GetQualityLevel() { return PlayerPrefs.GetInt("UnityGraphicsQuality", 3); }
+		public static void SetQualityLevel(int index) { PlayerPrefs.SetInt("UnityGraphicsQuality", Mathf.Clamp(index, 0, names.Length - 1)); }
+		public static void IncreaseLevel() { SetQualityLevel(GetQualityLevel() + 1); }
+		public static void DecreaseLevel() { SetQualityLevel(GetQualityLevel() - 1); }
 	}
 
 	public static partial class RenderSettings

@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Menus, dialogs, settings, quitting and screenshots, through the scene the program builds and key lines.
+public class MenuTests : IDisposable
+{
+	readonly string userFolder = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid());
+
+	public MenuTests()
+	{
+		EngineStandIn.Reset();
+		EngineStandIn.persistentDataPath = userFolder;
+		SceneBuilder.Build();
+		SceneTests.Frames(3);
+	}
+
+	public void Dispose()
+	{
+		uLink.Network.DisconnectImmediate();
+		EngineStandIn.Reset();
+		SceneTests.CommandLine();
+		Directory.Delete(userFolder, true);
+	}
+
+	/// <summary>
+	/// Each line for one frame, then a frame without keys, so each direction is a new push.
+	/// </summary>
+	static void Keys(params string[] lines)
+	{
+		foreach (string line in lines)
+		{
+			EngineStandIn.FeedInput(line);
+			SceneTests.Frames(2);
+		}
+	}
+
+	static GUIItem MainMenuItem(string name)
+	{
+		return Display.gui.fsm.currentState.transform.Find(name).GetComponent<GUIItem>();
+	}
+
+	[Fact]
+	public void ArrowsMoveTheSelectionAClosedDialogGivesItBackAndBackLeavesAScreen()
+	{
+		Keys("DownArrow", "DownArrow", "DownArrow");
+		Assert.Same(MainMenuItem("Help"), Display.gui.selectedItem);
+
+		Keys("Return");
+		Assert.Equal("HelpDialog(Clone)", Display.gui.activeDialog.name);
+		Keys("Escape");
+		Assert.False(Display.gui.IsDialogActive);
+		Assert.Same(MainMenuItem("Help"), Display.gui.selectedItem);
+
+		Keys("UpArrow", "UpArrow", "UpArrow", "Return");
+		Assert.IsType<GUIState_MenuPlay>(Display.gui.fsm.currentState);
+		Keys("Escape");
+		Assert.IsType<GUIState_MenuMain>(Display.gui.fsm.currentState);
+		Assert.False(Display.gui.IsDialogActive);
+	}
+
+	[Fact]
+	public void BackOnTheMainMenuAsksFirstAndQuitEndsTheProgram()
+	{
+		Keys("Escape");
+		Assert.NotNull(Display.gui.activeDialog.GetComponent<TwoOptionsDialog>());
+		Keys("Escape");
+		Assert.False(Display.gui.IsDialogActive);
+
+		Keys("Escape");
+		EngineStandIn.FeedInput("Return");
+		Assert.False(EngineStandIn.Frame(0.1f));
+	}
+
+	[Fact]
+	public void ClosingTheWindowWhileHostingWaitsForTheServerToShutDown()
+	{
+		EngineStandIn.Reset();
+		SceneTests.CommandLine("-batchmode", "-config", "SERVER_AUTOSTART_LAN 1");
+		SceneBuilder.Build();
+		SceneTests.Frames(10);
+		Assert.True(uLink.Network.isServer);
+
+		Application.Quit();
+		Assert.True(EngineStandIn.Frame(0.1f));
+		Assert.Equal(uLink.NetworkPeerType.Disconnected, uLink.Network.peerType);
+		Assert.False(EngineStandIn.Frame(0.1f));
+	}
+
+	[Fact]
+	public void SettingsChangedInTheDialogAreKeptAfterARestart()
+	{
+		Keys("DownArrow", "Return");
+		Assert.NotNull(Display.gui.activeDialog.GetComponent<SettingsDialog>());
+		// Resolution one to the right, quality one up, music off, fullscreen on, Ok.
+		Keys("RightArrow", "DownArrow", "RightArrow", "DownArrow", "DownArrow", "Return", "DownArrow", "Return", "DownArrow", "Return");
+		Assert.False(Display.gui.IsDialogActive);
+
+		EngineStandIn.Reset();
+		SceneBuilder.Build();
+		SceneTests.Frames(3);
+		Assert.Equal(1920, Screen.width);
+		Assert.Equal(1080, Screen.height);
+		Assert.True(Screen.fullScreen);
+		Assert.Equal(4, QualitySettings.GetQualityLevel());
+		Assert.True(Music.mute);
+		Assert.True(Music.trackManager.mute);
+	}
+
+	[Fact]
+	public void CreditsShowTheirPageAndOkClosesThemAfterTheLast()
+	{
+		Keys("DownArrow", "DownArrow", "Return");
+		CreditsDialog credits = Display.gui.activeDialog.GetComponent<CreditsDialog>();
+		Assert.True(credits.pages[0].activeSelf);
+
+		Keys("Return");
+		Assert.False(Display.gui.IsDialogActive);
+		Assert.Same(MainMenuItem("Credits"), Display.gui.selectedItem);
+	}
+
+	[Fact]
+	public void DebugDialogResetsProgressAddsALocalPlayerAndRandomizesScores()
+	{
+		BestTimes.SaveBestTime("practice_1", new float[] { 12f });
+
+		Keys("LeftShift D");
+		Assert.NotNull(Display.gui.activeDialog.GetComponent<DebugDialog>());
+		Keys("Return");
+		Assert.False(BestTimes.HasBestTime("practice_1"));
+
+		Keys("DownArrow", "Return");
+		Player player = Assert.Single(Game.playerManager.players);
+		Assert.True(player.isLocal);
+
+		Keys("DownArrow", "DownArrow", "Return");
+		Assert.InRange(player.info.score, 0, 48);
+		Keys("Escape");
+		Assert.False(Display.gui.IsDialogActive);
+	}
+
+	[Fact]
+	public void ScreenshotKeyWritesNumberedPicturesBesideTheApplication()
+	{
+		string workFolder = Directory.GetCurrentDirectory();
+		Directory.SetCurrentDirectory(userFolder);
+		try
+		{
+			UnityEngine.Object.FindObjectOfType<Screenshot>().shotWidth = 64;
+			string folder = Path.Combine(userFolder, "Screenshots", DateTime.Now.ToString("yyyy-MM-dd"));
+			Keys("F12", "wait 1", "F12");
+			for (int i = 0; i < 100 && !File.Exists(Path.Combine(folder, "Screenshot_0002.jpg")); i++)
+			{
+				System.Threading.Thread.Sleep(20);
+				SceneTests.Frames(1);
+			}
+
+			byte[] picture = File.ReadAllBytes(Path.Combine(folder, "Screenshot_0001.jpg"));
+			Assert.Equal(new byte[] { 0xFF, 0xD8 }, new byte[] { picture[0], picture[1] });
+			Assert.True(File.Exists(Path.Combine(folder, "Screenshot_0002.jpg")));
+			Assert.Equal(3, QualitySettings.GetQualityLevel());
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(workFolder);
+		}
+	}
+}

@@ -61,6 +61,25 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void DialogOverAnotherHidesItUntilItClosesAndDialogsHideTheLoadingOverlay()
+	{
+		Display.gui.SetLoading(true);
+		Keys("DownArrow", "Return");
+		GameObject settings = Display.gui.activeDialog.gameObject;
+		Assert.False(Display.gui.loadingOverlay.activeSelf);
+
+		Display.gui.ShowTwoOptionsDialog();
+		SceneTests.Frames(1);
+		Assert.False(settings.activeSelf);
+
+		Keys("Escape");
+		Assert.True(settings.activeSelf);
+		Assert.Same(settings, Display.gui.activeDialog.gameObject);
+		Keys("Escape");
+		Assert.True(Display.gui.loadingOverlay.activeSelf);
+	}
+
+	[Fact]
 	public void BackOnTheMainMenuAsksFirstAndQuitEndsTheProgram()
 	{
 		Keys("Escape");

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Runs one state at a time as a component on this object; a new state is added (its Awake runs),
-/// the old one exits and is destroyed at the end of the frame, then the new one enters.
+/// the old one exits, no longer updates and is destroyed at the end of the frame, then the new one enters.
 /// </summary>
 public class FSM : MonoBehaviour {
 
@@ -35,6 +35,7 @@ public class FSM : MonoBehaviour {
 
 		if(previousState) {
 			previousState.Exit(nextState);
+			previousState.enabled = false;
 			Destroy(previousState);
 		}
 
@@ -47,6 +48,7 @@ public class FSM : MonoBehaviour {
 	public void ClearState() {
 		if(currentState) {
 			currentState.Exit(null);
+			currentState.enabled = false;
 			Destroy(currentState);
 		}
 		currentState = null;

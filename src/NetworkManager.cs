@@ -284,7 +284,7 @@ public class NetworkManager : uLink.MonoBehaviour
 			adminClientOnServer = null;
 		}
 		
-		if (allowClientAdmins && uLink.Network.connections.Length > 0)
+		if (allowClientAdmins && !serverIsAdmin && uLink.Network.connections.Length > 0)
 		{
 			SetAdmin(uLink.Network.connections[0]);
 		}

@@ -77,6 +77,7 @@ public class CollectorGameModeServer : GameModeServer
     
     void Server_OnStartRace()
     {
+        gameMode.timer.Resume();
         freezeNewVehicles = false;
         foreach (Player player in Game.playerManager.players)
         {

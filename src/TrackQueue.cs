@@ -28,6 +28,7 @@ public class TrackQueue : uLink.MonoBehaviour
 	{
 		Track.manager.OnElementCreate += OnElementCreate;
 		Track.manager.OnClear += OnClear;
+		Track.manager.OnTrackDirectionChange += OnTrackDirectionChange;
 	}
 
 	private void OnDestroy()
@@ -36,6 +37,7 @@ public class TrackQueue : uLink.MonoBehaviour
 		{
 			Track.manager.OnElementCreate -= OnElementCreate;
 			Track.manager.OnClear -= OnClear;
+			Track.manager.OnTrackDirectionChange -= OnTrackDirectionChange;
 		}
 	}
 
@@ -51,6 +53,15 @@ public class TrackQueue : uLink.MonoBehaviour
 		requestQueue.Clear();
 		paused = false;
 		currentRequestShape = defaultShape = TrackShapeType.Medium;
+	}
+
+	/// <summary>
+	/// Pending requests and a pause belong to the end the track had.
+	/// </summary>
+	private void OnTrackDirectionChange(TrackDirection direction)
+	{
+		requestQueue.Clear();
+		paused = false;
 	}
 
 	private void Update()
@@ -172,7 +183,7 @@ public class TrackQueue : uLink.MonoBehaviour
 	}
 
 	/// <summary>
-	/// Nothing queued after this is built until the track is cleared.
+	/// Nothing queued after this is built until the track is cleared or turned.
 	/// </summary>
 	public void RequestPause()
 	{

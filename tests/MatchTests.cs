@@ -157,4 +157,21 @@ public class MatchTests : IDisposable
 		Assert.False(collector.timer.isRunning);
 		Assert.Equal("You win!", Message());
 	}
+
+	[Fact]
+	public void PauseMenusGameModeAsksForAModeAgainAndPlaysTheOneChosen()
+	{
+		Play<SnakeGameMode>(GameModeType.Snake);
+		// Pause > Gamemode, yes.
+		EngineStandIn.FeedInput("P\nDownArrow\nwait 0.1\nDownArrow\nwait 0.1\nDownArrow\nReturn\nReturn");
+		for (int i = 0; i < 30 && !(Display.gui.activeDialog && Display.gui.activeDialog.GetComponent<GameModeDialog>()); i++)
+			EngineStandIn.Frame(0.1f);
+		Assert.IsType<GameStateServerWaitingForGameMode>(Game.stateManager.fsm.currentState);
+		Assert.Null(Game.gameModeManager.currentMode);
+
+		EngineStandIn.FeedInput("DownArrow\nwait 0.1\nDownArrow\nReturn");
+		RunUntil<GameStateServerRace>();
+		Assert.Equal(GameModeType.Collector, Game.gameModeManager.currentMode.type);
+		Assert.IsType<GUIState_Race>(Display.gui.fsm.currentState);
+	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Loader;
 using UnityEngine;
@@ -80,7 +81,7 @@ public class NetworkTests : IDisposable
 	{
 		readonly Type scene = new PeerContext().LoadFromAssemblyName(typeof(PeerScene).Assembly.GetName()).GetType(typeof(PeerScene).FullName);
 
-		public Peer() { Call("Build"); }
+		public Peer(params string[] args) { Call("Build", (object)args); }
 
 		public object Call(string method, params object[] args) { return scene.GetMethod(method).Invoke(null, args); }
 	}
@@ -88,10 +89,10 @@ public class NetworkTests : IDisposable
 	// What each peer runs in its own context: the scene the program builds, a server on a free port.
 	public static class PeerScene
 	{
-		public static void Build()
+		public static void Build(string[] args)
 		{
 			typeof(StartupOptions).GetField("fakeArgs", BindingFlags.NonPublic | BindingFlags.Static)
-				.SetValue(null, new[] { "-config", "SERVER_LISTENPORT_START 0;SERVER_LISTENPORT_END 0" });
+				.SetValue(null, args.Length > 0 ? args : new[] { "-config", "SERVER_LISTENPORT_START 0;SERVER_LISTENPORT_END 0" });
 			EngineStandIn.persistentDataPath = Path.Combine(Path.GetTempPath(), "network-tests");
 			SceneBuilder.Build();
 		}
@@ -113,6 +114,20 @@ public class NetworkTests : IDisposable
 		}
 
 		public static void PickMode() { Game.gameModeManager.SetGameMode(GameModeType.Snake); }
+		public static void Keys(string lines) { EngineStandIn.FeedInput(lines); }
+		public static bool IsAdmin() { return Game.network.isAdmin; }
+
+		// The screen and the dialog on it, a notice by its text.
+		public static string Gui()
+		{
+			string gui = Display.gui.fsm.currentState.GetType().Name;
+			if (Display.gui.IsDialogActive)
+			{
+				NotificationDialog notice = Display.gui.activeDialog.GetComponent<NotificationDialog>();
+				gui += " " + (notice ? notice.infoText.stringId : Display.gui.activeDialog.name);
+			}
+			return gui;
+		}
 		public static void Say(string text) { Game.chat.Send(text); }
 		public static string Me() { return uLink.Network.player.ToString(); }
 		public static string Heard() { return string.Join(",", Game.chat.messages.ConvertAll(m => m.sender + ":" + m.text)); }
@@ -159,5 +174,111 @@ public class NetworkTests : IDisposable
 
 		late.Call("Join", port);
 		RunUntil(() => ((string)late.Call("Players")).StartsWith("3 players, own") && (string)late.Call("Track") == (string)host.Call("Track"), host, client, late);
+	}
+
+	// A dedicated server: the first client comes through the lobby's matchmaking and gets the admin
+	// rights; the second types the address, and its arrival restarts the match; only the admin's
+	// choice of mode counts.
+	[Fact]
+	public void DedicatedServersFirstClientIsAdminTheSecondRestartsTheMatchAndOnlyTheAdminPicksTheMode()
+	{
+		Peer server = new Peer("-batchmode", "-config", "SERVER_AUTOSTART_LAN 1;SERVER_LISTENPORT_START 0;SERVER_LISTENPORT_END 0");
+		RunUntil(() => (string)server.Call("State") == "GameStateServerWaitingForPlayers WaitingForPlayers", server);
+		int port = (int)server.Call("Port");
+		Peer admin = new Peer("-config", "MASTER_STATIC_ADDRESS 127.0.0.1:" + port), other = new Peer();
+
+		// Play > Online > Snake.
+		admin.Call("Keys", "wait 0.5\nReturn\nDownArrow\nReturn\nReturn");
+		RunUntil(() => (bool)admin.Call("IsAdmin") && (string)server.Call("State") == "GameStateServerPrepareForGame WaitingForPlayers", server, admin);
+
+		// Play > LAN > Join, the address, Connect.
+		other.Call("Keys", "wait 0.5\nReturn\nDownArrow\nwait 0.1\nDownArrow\nReturn\nDownArrow\nReturn\ntype 127.0.0.1:" + port + "\nReturn");
+		RunUntil(() => (string)admin.Call("Gui") == "GUIState_RaceEntered GameModeDialog(Clone)" && ((string)other.Call("Players")).StartsWith("2 players, own"), server, admin, other);
+		Assert.Equal("GameStateServerWaitingForGameMode None", server.Call("State"));
+		Assert.False((bool)other.Call("IsAdmin"));
+
+		other.Call("PickMode");
+		for (int i = 0; i < 5; i++)
+			foreach (Peer peer in new[] { server, admin, other }) peer.Call("Frame");
+		Assert.Equal("GameStateServerWaitingForGameMode None", server.Call("State"));
+
+		admin.Call("Keys", "DownArrow\nReturn");
+		RunUntil(() => ((string)server.Call("State")).StartsWith("GameStateServerPrepareForGame PingPong") && ((string)other.Call("State")).EndsWith(" PingPong"), server, admin, other);
+	}
+
+	// Leaving through the pause menu: a client goes back to the play menu; when the host leaves, its
+	// client goes there too, with a notice.
+	[Fact]
+	public void ClientLeavesThroughThePauseMenuAndAHostThatLeavesSendsItsClientBackWithANotice()
+	{
+		Peer host = new Peer(), client = new Peer();
+		host.Call("Host");
+		RunUntil(() => ((string)host.Call("State")).EndsWith("WaitingForPlayers"), host);
+		int port = (int)host.Call("Port");
+		for (int round = 0; round < 2; round++)
+		{
+			client.Call("Join", port);
+			RunUntil(() => (string)host.Call("Gui") == "GUIState_RaceEntered GameModeDialog(Clone)", host, client);
+			host.Call("Keys", "Return");
+			RunUntil(() => (string)client.Call("Gui") == "GUIState_Race", host, client);
+			if (round == 0)
+			{
+				client.Call("Keys", "P\nReturn\nReturn");
+				RunUntil(() => (string)client.Call("Gui") == "GUIState_MenuPlay" && ((string)host.Call("Players")).StartsWith("1 players"), host, client);
+			}
+		}
+		host.Call("Keys", "P\nReturn\nReturn");
+		RunUntil(() => (string)host.Call("Gui") == "GUIState_MenuPlay" && (string)client.Call("Gui") == "GUIState_MenuPlay gui/disconnected", host, client);
+	}
+
+	[Fact]
+	public void AddressIsFourNumbersUpTo255WithAnOptionalPortUpTo65535()
+	{
+		Assert.True(NetworkUtils.IsValidAddress("127.0.0.1"));
+		Assert.True(NetworkUtils.IsValidAddress("192.168.1.255:65535"));
+		foreach (string address in new[] { "127.0.0", "127.0.0.1.1", "256.0.0.1", "127..0.1", "1270.0.0.1", "127.0.0.1:", "127.0.0.1:0", "127.0.0.1:65536", "127.0.0.1:1:2" })
+			Assert.False(NetworkUtils.IsValidAddress(address), address);
+	}
+
+	// Play > LAN > Join: an address that is not whole stays in the dialog; a server that does not
+	// answer gives the choice to retry or to cancel.
+	[Fact]
+	public void JoinDialogKeepsAnAddressThatIsNotWholeAndAFailedConnectionIsRetriedOrCancelled()
+	{
+		TcpListener nobody = new TcpListener(IPAddress.Loopback, 0);
+		nobody.Start();
+		int port = ((IPEndPoint)nobody.LocalEndpoint).Port;
+		nobody.Stop();
+		StringWriter log = new StringWriter();
+		TextWriter stdout = System.Console.Out;
+		SceneTests.CommandLine();
+		EngineStandIn.persistentDataPath = Path.Combine(Path.GetTempPath(), "network-tests");
+		SceneBuilder.Build();
+		System.Console.SetOut(log);
+		try
+		{
+			EngineStandIn.FeedInput("wait 0.5\nReturn\nDownArrow\nwait 0.1\nDownArrow\nReturn\nDownArrow\nReturn\ntype 127.0.0\nReturn");
+			SceneTests.Frames(20);
+			JoinIpDialog dialog = Display.gui.activeDialog.GetComponent<JoinIpDialog>();
+			Assert.Equal("dialog/joinip/invalid_address", dialog.feedbackField.stringId);
+
+			EngineStandIn.FeedInput("type .1:" + port + "\nReturn");
+			for (int attempt = 1; attempt <= 2; attempt++)
+			{
+				for (int i = 0; i < 50 && !(Display.gui.activeDialog && Display.gui.activeDialog.GetComponent<TwoOptionsDialog>()); i++)
+					SceneTests.Frames(1);
+				Assert.Equal("menuenterrace/connect/failed_dialog/text", Display.gui.activeDialog.GetComponent<TwoOptionsDialog>().infoText.stringId);
+				Assert.Equal(attempt, log.ToString().Split("Trying to connect to 127.0.0.1:" + port).Length - 1);
+				// Retry, then Cancel.
+				EngineStandIn.FeedInput(attempt == 1 ? "Return" : "DownArrow\nReturn");
+				SceneTests.Frames(3);
+			}
+			Assert.IsType<GUIState_MenuPlay>(Display.gui.fsm.currentState);
+			Assert.False(Display.gui.IsDialogActive);
+		}
+		finally
+		{
+			System.Console.SetOut(stdout);
+		}
 	}
 }

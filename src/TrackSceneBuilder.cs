@@ -52,8 +52,9 @@ public static class TrackSceneBuilder
 	}
 
 	/// <summary>
-	/// The gate: the plane that builds when passed, the one that blocks, its frame, and the lane
-	/// colours indexed by curve direction.
+	/// The gate: the plane that builds when passed, the one that blocks just beyond it (a car
+	/// coming back through the gate is in both), its frame, and the lane colours indexed by curve
+	/// direction.
 	/// </summary>
 	static void Gate(GameObject track)
 	{
@@ -61,6 +62,7 @@ public static class TrackSceneBuilder
 		gate.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 		gate.triggerPlane = Plane(gate.gameObject, "TriggerPlane");
 		gate.blockTriggerPlane = Plane(gate.gameObject, "BlockTriggerPlane");
+		gate.blockTriggerPlane.transform.localPosition = new Vector3(0, 0, 5);
 		gate.frame = SceneBuilder.Child<MeshRenderer>(gate.gameObject, "Frame").gameObject;
 		gate.frame.renderer.sharedMaterial = SceneBuilder.material;
 		gate.cameraSettings = SceneBuilder.Child<CameraSettings>(gate.gameObject, "Camera");

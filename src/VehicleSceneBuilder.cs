@@ -10,7 +10,9 @@ public static class VehicleSceneBuilder
 	public static GameObject Build()
 	{
 		GameObject prefab = EngineStandIn.MakePrefab("Vehicle");
-		prefab.AddComponent<Rigidbody>().mass = 1000;
+		Rigidbody body = prefab.AddComponent<Rigidbody>();
+		body.mass = 1000;
+		body.useGravity = false;
 		prefab.AddComponent<ConstantForce>();
 		prefab.AddComponent<uLink.NetworkView>();
 		prefab.AddComponent<NetworkRigidbodyInterpolation>();

@@ -129,4 +129,41 @@ public class TrackTests
 		LoadAndWait(() => TrackLoadManager.LoadFromResources("tutorial_fly"));
 		Assert.Null(TrackLoadManager.GetNextTrackName());
 	}
+
+	[Fact]
+	public void CarDrivingThroughTheGateHasTheNextPieceBuiltButNotOneComingBackThroughIt()
+	{
+		// The menu turns the builder off as it starts.
+		for (int i = 0; i < 20 && Track.builder.builderEnabled; i++)
+			EngineStandIn.Frame(0.1f);
+		Track.builder.EnableBuilder(true);
+		Track.builder.CreateStart();
+		Track.queue.RequestGenerated(0, 0, 0, 150);
+		TrackScene.BuildQueued();
+		Game.playerManager.SpawnPlayerObject();
+		Vehicle car = Game.playerManager.players[0].SpawnAvatar(VehicleType.Default, Vector3.zero, Quaternion.identity);
+		EngineStandIn.Frame(0.1f);
+		car.SetStatus(VehicleState.Car);
+		TrackElement passed = Track.manager.lastElement;
+
+		EngineStandIn.FeedInput("hold UpArrow");
+		for (int i = 0; i < 300 && Track.manager.trackElementCount == 2; i++)
+			EngineStandIn.Frame(0.05f);
+		Assert.Equal(3, Track.manager.trackElementCount);
+		Assert.True(Vector3.Distance(passed.endPoint.position, Track.manager.lastElement.transform.position) < 0.01f);
+		// Built as the car reached the gate, three quarters along the piece it passed.
+		Assert.InRange(TrackUtils.GetNormalizedPositionOnTrackElement(car.transform.position, passed), 0.7f, 0.75f);
+
+		TrackScene.BuildQueued();
+		EngineStandIn.Frame(0.5f);
+		car.SetStatus(VehicleState.Freeze);
+		Transform gate = Track.gate.transform;
+		foreach (float back in new float[] { 8, 2 })
+		{
+			car.transform.position = gate.position + gate.forward * back;
+			EngineStandIn.Frame(0.1f);
+		}
+		TrackScene.BuildQueued();
+		Assert.Equal(3, Track.manager.trackElementCount);
+	}
 }

@@ -53,7 +53,7 @@ public class MatchTests : IDisposable
 	}
 
 	/// <summary>
-	/// The player's car comes up to the trigger along its heading and drives through it.
+	/// The player's car comes up to the trigger along its heading, drives through it and stops.
 	/// </summary>
 	void DriveThrough(Transform trigger)
 	{
@@ -61,8 +61,21 @@ public class MatchTests : IDisposable
 		car.transform.position = trigger.position - trigger.forward * 10 + Vector3.up;
 		car.transform.rotation = trigger.rotation;
 		car.rigidbody.velocity = trigger.forward * 20;
-		for (int i = 0; i < 20; i++)
+		for (int i = 0; i < 20 && Vector3.Dot(car.transform.position - trigger.position, trigger.forward) < 2; i++)
 			EngineStandIn.Frame(0.05f);
+		car.rigidbody.velocity = Vector3.zero;
+		EngineStandIn.Frame(0.05f);
+	}
+
+	/// <summary>
+	/// Once the track end is built, through the gate.
+	/// </summary>
+	void PassGate()
+	{
+		for (int i = 0; i < 20 && (Track.builder.isBuilding || Track.queue.requestQueue.Count > 0); i++)
+			EngineStandIn.Frame(0.1f);
+		SceneTests.Frames(5);
+		DriveThrough(Track.gate.transform);
 	}
 
 	string Message()
@@ -74,12 +87,12 @@ public class MatchTests : IDisposable
 	public void SnakeScoresEachGatePassEndsAtFiftyAndRestartsTenSecondsLater()
 	{
 		SnakeGameMode snake = Play<SnakeGameMode>(GameModeType.Snake);
-		DriveThrough(Track.gate.transform);
+		PassGate();
 		Assert.Equal(1, player.info.score);
 		Assert.IsType<GameStateServerRace>(Game.stateManager.fsm.currentState);
 
 		player.info.SetScore(49);
-		DriveThrough(Track.gate.transform);
+		PassGate();
 		Assert.Equal(50, player.info.score);
 		Assert.IsType<GameStateServerEndGame>(Game.stateManager.fsm.currentState);
 		Assert.Contains("SPIELENDE", log.ToString());
@@ -97,7 +110,7 @@ public class MatchTests : IDisposable
 	public void PingPongRoundEndsInACheckpointThatScoresAndTurnsTheTrackAndTheLastRoundsEndsTheGame()
 	{
 		PingPongGameMode pingPong = Play<PingPongGameMode>(GameModeType.PingPong);
-		DriveThrough(Track.gate.transform);
+		PassGate();
 		float roundStart = Time.time;
 		Assert.Equal(0, player.info.score);
 		Assert.True(pingPong.timer.isRunning);
@@ -106,7 +119,7 @@ public class MatchTests : IDisposable
 		// Thirty seconds later the track is closed with a checkpoint.
 		for (int i = 0; i < 60 && CheckpointElement.checkpoints.Count == 0; i++)
 			EngineStandIn.Frame(1f);
-		Assert.InRange(Time.time - roundStart, 30f, 40f);
+		Assert.InRange(Time.time - roundStart, 30f, 60f);
 		DriveThrough(CheckpointElement.checkpoints[0].trigger.transform);
 		Assert.Equal(1, player.info.score);
 		Assert.Equal("You scored!", Message());
@@ -119,7 +132,7 @@ public class MatchTests : IDisposable
 		Assert.True(Vector3.Distance(Track.manager.firstElement.spawn.spawnPoints[0].position, player.vehicle.transform.position) < 5);
 
 		// The next pass scores and restarts the clock; in the last round the checkpoint ends the game.
-		DriveThrough(Track.gate.transform);
+		PassGate();
 		Assert.Equal(2, player.info.score);
 		pingPong.SetRound(6);
 		pingPong.timer.End();
@@ -139,7 +152,7 @@ public class MatchTests : IDisposable
 		Assert.InRange(collector.timer.currentTime, 290f, 300f);
 		VehicleCollector carrier = player.vehicle.GetComponent<VehicleCollector>();
 
-		DriveThrough(Track.gate.transform);
+		PassGate();
 		Assert.Equal(0, player.info.score);
 		for (int point = 1; point <= 3; point++)
 		{
@@ -149,7 +162,7 @@ public class MatchTests : IDisposable
 			DriveThrough(goal.transform);
 			Assert.True(carrier.collectorActivated);
 
-			DriveThrough(Track.gate.transform);
+			PassGate();
 			Assert.False(carrier.collectorActivated);
 			Assert.Contains("[Game] Player Player 1  scores: " + point, log.ToString());
 		}

@@ -143,6 +143,7 @@ public class NetworkTests : IDisposable
 		}
 	}
 
+	// Without peers, frames of this context's game.
 	static void RunUntil(Func<bool> done, params Peer[] peers)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
@@ -150,6 +151,7 @@ public class NetworkTests : IDisposable
 		{
 			Assert.True(clock.Elapsed.TotalSeconds < 10, "the peers did not get there in time");
 			foreach (Peer peer in peers) peer.Call("Frame");
+			if (peers.Length == 0) PeerScene.Frame();
 		}
 	}
 
@@ -257,7 +259,9 @@ public class NetworkTests : IDisposable
 		System.Console.SetOut(log);
 		try
 		{
-			EngineStandIn.FeedInput("wait 0.5\nReturn\nDownArrow\nwait 0.1\nDownArrow\nReturn\nDownArrow\nReturn\ntype 127.0.0\nReturn");
+			for (int i = 0; i < 20 && !(Display.gui.fsm.currentState is GUIState_MenuMain); i++)
+				SceneTests.Frames(1);
+			EngineStandIn.FeedInput("Return\nDownArrow\nwait 0.1\nDownArrow\nReturn\nDownArrow\nReturn\ntype 127.0.0\nReturn");
 			SceneTests.Frames(20);
 			JoinIpDialog dialog = Display.gui.activeDialog.GetComponent<JoinIpDialog>();
 			Assert.Equal("dialog/joinip/invalid_address", dialog.feedbackField.stringId);
@@ -265,8 +269,7 @@ public class NetworkTests : IDisposable
 			EngineStandIn.FeedInput("type .1:" + port + "\nReturn");
 			for (int attempt = 1; attempt <= 2; attempt++)
 			{
-				for (int i = 0; i < 50 && !(Display.gui.activeDialog && Display.gui.activeDialog.GetComponent<TwoOptionsDialog>()); i++)
-					SceneTests.Frames(1);
+				RunUntil(() => Display.gui.activeDialog && Display.gui.activeDialog.GetComponent<TwoOptionsDialog>());
 				Assert.Equal("menuenterrace/connect/failed_dialog/text", Display.gui.activeDialog.GetComponent<TwoOptionsDialog>().infoText.stringId);
 				Assert.Equal(attempt, log.ToString().Split("Trying to connect to 127.0.0.1:" + port).Length - 1);
 				// Retry, then Cancel.

@@ -32,6 +32,7 @@ public class SceneTests : IDisposable
 		typeof(StartupOptions).GetField("_config", statics).SetValue(null, null);
 		typeof(StartupOptions).GetField("argsParsed", statics).SetValue(null, false);
 		typeof(GameConfig).GetField("_data", statics).SetValue(null, null);
+		GameStateServerWaitingForGameMode.waitingForPlayersStateWasSet = false;
 	}
 
 	internal static void Frames(int count)

@@ -14,6 +14,7 @@ public class WaitingForPlayersModeServer : GameModeServer
     /// </summary>
     void Server_OnPreparePlayersForGame()
     {
+        avatarsSpawned = true;
         Game.playerManager.SpawnVehiclesForAllPlayers();
     }
 

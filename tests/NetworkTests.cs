@@ -116,6 +116,7 @@ public class NetworkTests : IDisposable
 		public static void PickMode() { Game.gameModeManager.SetGameMode(GameModeType.Snake); }
 		public static void Keys(string lines) { EngineStandIn.FeedInput(lines); }
 		public static bool IsAdmin() { return Game.network.isAdmin; }
+		public static string Car() { return Game.playerManager.ownPlayer && Game.playerManager.ownPlayer.vehicle ? Game.playerManager.ownPlayer.vehicle.currentState.ToString() : "none"; }
 
 		// The screen and the dialog on it, a notice by its text.
 		public static string Gui()
@@ -178,13 +179,15 @@ public class NetworkTests : IDisposable
 		RunUntil(() => ((string)late.Call("Players")).StartsWith("3 players, own") && (string)late.Call("Track") == (string)host.Call("Track"), host, client, late);
 	}
 
+	static readonly string[] dedicated = { "-batchmode", "-config", "SERVER_AUTOSTART_LAN 1;SERVER_LISTENPORT_START 0;SERVER_LISTENPORT_END 0" };
+
 	// A dedicated server: the first client comes through the lobby's matchmaking and gets the admin
 	// rights; the second types the address, and its arrival restarts the match; only the admin's
 	// choice of mode counts.
 	[Fact]
 	public void DedicatedServersFirstClientIsAdminTheSecondRestartsTheMatchAndOnlyTheAdminPicksTheMode()
 	{
-		Peer server = new Peer("-batchmode", "-config", "SERVER_AUTOSTART_LAN 1;SERVER_LISTENPORT_START 0;SERVER_LISTENPORT_END 0");
+		Peer server = new Peer(dedicated);
 		RunUntil(() => (string)server.Call("State") == "GameStateServerWaitingForPlayers WaitingForPlayers", server);
 		int port = (int)server.Call("Port");
 		Peer admin = new Peer("-config", "MASTER_STATIC_ADDRESS 127.0.0.1:" + port), other = new Peer();
@@ -206,6 +209,23 @@ public class NetworkTests : IDisposable
 
 		admin.Call("Keys", "DownArrow\nReturn");
 		RunUntil(() => ((string)server.Call("State")).StartsWith("GameStateServerPrepareForGame PingPong") && ((string)other.Call("State")).EndsWith(" PingPong"), server, admin, other);
+	}
+
+	// Who comes to a dedicated server's warm-up after the others have left drives at once.
+	[Fact]
+	public void PlayerWhoComesToTheWarmUpAloneGetsACar()
+	{
+		Peer server = new Peer(dedicated), client = new Peer();
+		RunUntil(() => (string)server.Call("State") == "GameStateServerWaitingForPlayers WaitingForPlayers", server);
+		int port = (int)server.Call("Port");
+		// Play > LAN > Join, the address; leave; LAN > Join again.
+		client.Call("Keys", "wait 0.5\nReturn\nDownArrow\nwait 0.1\nDownArrow\nReturn\nDownArrow\nReturn\ntype 127.0.0.1:" + port + "\nReturn");
+		RunUntil(() => (string)client.Call("Car") == "Car", server, client);
+		client.Call("Keys", "P\nReturn\nReturn");
+		RunUntil(() => (string)client.Call("Gui") == "GUIState_MenuPlay" && (string)server.Call("Players") == "0 players, own none", server, client);
+
+		client.Call("Keys", "Return\nReturn\ntype 127.0.0.1:" + port + "\nReturn");
+		RunUntil(() => (string)client.Call("Car") == "Car", server, client);
 	}
 
 	// Leaving through the pause menu: a client goes back to the play menu; when the host leaves, its

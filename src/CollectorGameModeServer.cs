@@ -217,7 +217,7 @@ public class CollectorGameModeServer : GameModeServer
 			gameMode.Score(scoringPlayer);
 		}else
 		{
-			GetComponent<NetworkView>().RPC("Score_RPC", RPCMode.Others, viewId);
+			GetComponent<NetworkView>().RPC("Score_RPC", RPCMode.All, viewId);
 		}
 
 

@@ -55,9 +55,8 @@ public class MatchTests : IDisposable
 	/// <summary>
 	/// The player's car comes up to the trigger along its heading, drives through it and stops.
 	/// </summary>
-	void DriveThrough(Transform trigger)
+	internal static void DriveThrough(Vehicle car, Transform trigger)
 	{
-		Vehicle car = player.vehicle;
 		car.transform.position = trigger.position - trigger.forward * 10 + Vector3.up;
 		car.transform.rotation = trigger.rotation;
 		car.rigidbody.velocity = trigger.forward * 20;
@@ -70,12 +69,12 @@ public class MatchTests : IDisposable
 	/// <summary>
 	/// Once the track end is built, through the gate.
 	/// </summary>
-	void PassGate()
+	internal static void PassGate(Vehicle car)
 	{
 		for (int i = 0; i < 20 && (Track.builder.isBuilding || Track.queue.requestQueue.Count > 0); i++)
 			EngineStandIn.Frame(0.1f);
 		SceneTests.Frames(5);
-		DriveThrough(Track.gate.transform);
+		DriveThrough(car, Track.gate.transform);
 	}
 
 	string Message()
@@ -87,12 +86,12 @@ public class MatchTests : IDisposable
 	public void SnakeScoresEachGatePassEndsAtFiftyAndRestartsTenSecondsLater()
 	{
 		SnakeGameMode snake = Play<SnakeGameMode>(GameModeType.Snake);
-		PassGate();
+		PassGate(player.vehicle);
 		Assert.Equal(1, player.info.score);
 		Assert.IsType<GameStateServerRace>(Game.stateManager.fsm.currentState);
 
 		player.info.SetScore(49);
-		PassGate();
+		PassGate(player.vehicle);
 		Assert.Equal(50, player.info.score);
 		Assert.IsType<GameStateServerEndGame>(Game.stateManager.fsm.currentState);
 		Assert.Contains("SPIELENDE", log.ToString());
@@ -110,7 +109,7 @@ public class MatchTests : IDisposable
 	public void PingPongRoundEndsInACheckpointThatScoresAndTurnsTheTrackAndTheLastRoundsEndsTheGame()
 	{
 		PingPongGameMode pingPong = Play<PingPongGameMode>(GameModeType.PingPong);
-		PassGate();
+		PassGate(player.vehicle);
 		float roundStart = Time.time;
 		Assert.Equal(0, player.info.score);
 		Assert.True(pingPong.timer.isRunning);
@@ -120,7 +119,7 @@ public class MatchTests : IDisposable
 		for (int i = 0; i < 60 && CheckpointElement.checkpoints.Count == 0; i++)
 			EngineStandIn.Frame(1f);
 		Assert.InRange(Time.time - roundStart, 30f, 60f);
-		DriveThrough(CheckpointElement.checkpoints[0].trigger.transform);
+		DriveThrough(player.vehicle, CheckpointElement.checkpoints[0].trigger.transform);
 		Assert.Equal(1, player.info.score);
 		Assert.Equal("You scored!", Message());
 
@@ -132,13 +131,13 @@ public class MatchTests : IDisposable
 		Assert.True(Vector3.Distance(Track.manager.firstElement.spawn.spawnPoints[0].position, player.vehicle.transform.position) < 5);
 
 		// The next pass scores and restarts the clock; in the last round the checkpoint ends the game.
-		PassGate();
+		PassGate(player.vehicle);
 		Assert.Equal(2, player.info.score);
 		pingPong.SetRound(6);
 		pingPong.timer.End();
 		for (int i = 0; i < 20 && CheckpointElement.checkpoints.Count == 0; i++)
 			EngineStandIn.Frame(0.5f);
-		DriveThrough(CheckpointElement.checkpoints[0].trigger.transform);
+		DriveThrough(player.vehicle, CheckpointElement.checkpoints[0].trigger.transform);
 		Assert.Equal(3, player.info.score);
 		Assert.IsType<GameStateServerEndGame>(Game.stateManager.fsm.currentState);
 		Assert.Equal("You win!", Message());
@@ -152,17 +151,17 @@ public class MatchTests : IDisposable
 		Assert.InRange(collector.timer.currentTime, 290f, 300f);
 		VehicleCollector carrier = player.vehicle.GetComponent<VehicleCollector>();
 
-		PassGate();
+		PassGate(player.vehicle);
 		Assert.Equal(0, player.info.score);
 		for (int point = 1; point <= 3; point++)
 		{
 			CollectorGoal goal = null;
 			for (int i = 0; i < 10 && !goal; i++, EngineStandIn.Frame(0.5f))
 				goal = UnityEngine.Object.FindObjectOfType<CollectorGoal>();
-			DriveThrough(goal.transform);
+			DriveThrough(player.vehicle, goal.transform);
 			Assert.True(carrier.collectorActivated);
 
-			PassGate();
+			PassGate(player.vehicle);
 			Assert.False(carrier.collectorActivated);
 			Assert.Contains("[Game] Player Player 1  scores: " + point, log.ToString());
 		}

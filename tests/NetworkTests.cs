@@ -116,6 +116,21 @@ public class NetworkTests : IDisposable
 		public static void PickMode() { Game.gameModeManager.SetGameMode(GameModeType.Snake); }
 		public static void Keys(string lines) { EngineStandIn.FeedInput(lines); }
 		public static bool IsAdmin() { return Game.network.isAdmin; }
+		public static void PlayCollectorWithoutIntro()
+		{
+			TestScene.isTest = true;
+			Game.gameModeManager.SetGameMode(GameModeType.Collector);
+		}
+
+		// The own car takes the goal and carries it through the gate.
+		public static void Score()
+		{
+			Vehicle car = Game.playerManager.ownPlayer.vehicle;
+			MatchTests.DriveThrough(car, UnityEngine.Object.FindObjectOfType<CollectorGoal>().transform);
+			MatchTests.PassGate(car);
+		}
+
+		public static string Message() { return Game.playerManager.ownPlayer.msg.currentMessage ? Game.playerManager.ownPlayer.msg.currentMessage.text : ""; }
 		public static string Car() { return Game.playerManager.ownPlayer && Game.playerManager.ownPlayer.vehicle ? Game.playerManager.ownPlayer.vehicle.currentState.ToString() : "none"; }
 
 		// The screen and the dialog on it, a notice by its text.
@@ -226,6 +241,23 @@ public class NetworkTests : IDisposable
 
 		client.Call("Keys", "Return\nReturn\ntype 127.0.0.1:" + port + "\nReturn");
 		RunUntil(() => (string)client.Call("Car") == "Car", server, client);
+	}
+
+	// A LAN host's player who scores in Collector is told so, as is the client.
+	[Fact]
+	public void CollectorPointOfTheHostsPlayerIsAnnouncedOnBothPeers()
+	{
+		Peer host = new Peer(), client = new Peer();
+		host.Call("Host");
+		RunUntil(() => ((string)host.Call("State")).EndsWith("WaitingForPlayers"), host);
+		client.Call("Join", (int)host.Call("Port"));
+		RunUntil(() => (string)host.Call("State") == "GameStateServerWaitingForGameMode None", host, client);
+		host.Call("PlayCollectorWithoutIntro");
+		RunUntil(() => (string)host.Call("State") == "GameStateServerRace Collector", host, client);
+
+		host.Call("Score");
+		RunUntil(() => (string)client.Call("Message") == "Player 1 scored!", host, client);
+		Assert.Equal("You scored!", host.Call("Message"));
 	}
 
 	// Leaving through the pause menu: a client goes back to the play menu; when the host leaves, its

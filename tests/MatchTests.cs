@@ -53,7 +53,7 @@ public class MatchTests : IDisposable
 	}
 
 	/// <summary>
-	/// The player's car comes up to the trigger along its heading, drives through it and stops.
+	/// The car comes up to the trigger along its heading, drives through it and stops.
 	/// </summary>
 	internal static void DriveThrough(Vehicle car, Transform trigger)
 	{

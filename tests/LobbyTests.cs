@@ -76,10 +76,11 @@ public class LobbyTests : IDisposable
 			});
 			SceneTests.CommandLine("-config", "MASTER_IS_DYNAMIC true;MASTER_DYNAMIC_LIST_URL \"http://127.0.0.1:7193/masterservers_{VERSION}.txt?{CACHE_ID}\"");
 			SceneBuilder.Build();
-			for (int i = 0; i < 100 && !LobbyClient.isConnected; i++)
+			// Game time keeps pace with real time: the list's download and the pings have real-time answers.
+			for (int i = 0; i < 1000 && !LobbyClient.isConnected; i++)
 			{
 				Thread.Sleep(10);
-				EngineStandIn.Frame(0.1f);
+				EngineStandIn.Frame(0.01f);
 			}
 		}
 

@@ -26,7 +26,7 @@ public class Signal {
 		foreach(MonoBehaviour component in target.GetComponents<MonoBehaviour>()) {
 			for(System.Type type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType) {
 				MethodInfo info = System.Array.Find(type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly), m => m.Name == method && m.IsDefined(typeof(SignalAttribute), true));
-				if(info != null && info.IsDefined(typeof(SignalAttribute), true)) {
+				if(info != null) {
 					ParameterInfo[] parameters = info.GetParameters();
 					if(parameters.Length == 0) {
 						info.Invoke(component, null);

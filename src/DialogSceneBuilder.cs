@@ -34,7 +34,6 @@ public static class DialogSceneBuilder
 		gui.twoOptionsDialogPrefab = twoOptions.gameObject;
 
 		JoinIpDialog joinIp = Dialog<JoinIpDialog>("JoinIpDialog", "{0}", "Connect", "Close");
-		joinIp.connectItem = joinIp.GetComponent<Dialog>().defaultSelectedItem;
 		joinIp.ipField = SceneBuilder.Text(joinIp.gameObject, "Address");
 		joinIp.feedbackField = SceneBuilder.Text(joinIp.gameObject, "Feedback");
 		gui.joinIpDialogPrefab = joinIp.gameObject;

@@ -31,7 +31,6 @@ public static class TrackSceneBuilder
 		checker.boxCheckObj = SceneBuilder.Child<BoxCollider>(checker.gameObject, "BoxCheck").gameObject;
 		checker.boxCheckObj.AddComponent<Rigidbody>().isKinematic = true;
 		checker.collisionLayers = 1 << LayerMask.NameToLayer("Default") | 1 << LayerMask.NameToLayer("TrackAvoidanceHelper");
-		checker.noGapLayers = 1 << LayerMask.NameToLayer("TrackAvoidanceHelper");
 
 		Gate(track);
 		SceneBuilder.Child<TrackBuilder>(track, "Builder").gameObject.AddComponent<uLink.NetworkView>();
@@ -41,8 +40,6 @@ public static class TrackSceneBuilder
 		TrackGenerator generator = SceneBuilder.Child<TrackGenerator>(track, "Generator");
 		generator.gameTrackPrefab = EngineStandIn.MakePrefab("GameTrack");
 		TrackGenerateSettings settings = generator.gameTrackPrefab.AddComponent<TrackGenerateSettings>();
-		settings.randomPrefabs = new TrackPrefabType[0];
-		settings.randomAttachments = new TrackAttachmentType[0];
 		settings.randomShapes = new TrackShapeType[] { TrackShapeType.Medium, TrackShapeType.MediumWall, TrackShapeType.MediumWallWithAttachments };
 
 		TrackEnvironment environment = SceneBuilder.Child<TrackEnvironment>(track, "Environment");
@@ -217,7 +214,6 @@ public static class TrackSceneBuilder
 		button.triggerSound = SceneBuilder.clip;
 		button.pivot = SceneBuilder.Child<Transform>(prefab, "Pivot");
 		button.iconTarget = SceneBuilder.Child<Transform>(prefab, "Icon");
-		button.triggerObj = button.triggerCollider.gameObject;
 		foreach (string part in new string[] { "schalterAnfang", "schalterEnde", "schalterMitte", "knopfMitte", "knopfAnfang", "knopfEnde", "nahtAnfang", "nahtEnde" })
 		{
 			MeshRenderer renderer = SceneBuilder.Child<MeshRenderer>(button.pivot.gameObject, part);

@@ -109,7 +109,6 @@ public static class VehicleSceneBuilder
 		sound.boostSound = SceneBuilder.Child<AudioSource>(sources, "Boost");
 		sound.takeoffSound = SceneBuilder.Child<AudioSource>(sources, "Takeoff");
 		sound.skidSound = SceneBuilder.Child<AudioSource>(sources, "Skid");
-		sound.trackSound = SceneBuilder.Child<AudioSource>(sources, "Track");
 		sound.windSound = SceneBuilder.Child<AudioSource>(sources, "Wind");
 		sound.collisionStaySound = SceneBuilder.Child<AudioSource>(sources, "CollisionStay");
 		sound.wheelCollisionSounds = new List<AudioClip>() { SceneBuilder.clip, SceneBuilder.clip };

@@ -21,24 +21,14 @@ public class GuiTests
 		calls.Clear();
 	}
 
-	GUIItem MakeItem(GameObject screen, string name, string method)
-	{
-		GameObject item = new GameObject(name);
-		item.transform.parent = screen.transform;
-		GUIItem guiItem = item.AddComponent<GUIItem>();
-		guiItem.pressedSignal.target = screen;
-		guiItem.pressedSignal.method = method;
-		return guiItem;
-	}
-
 	[Fact]
 	public void PressedItemCallsItsScreensSignalMethodWithTheItemWhereItTakesOne()
 	{
 		GameObject screen = new GameObject("Screen", typeof(Screen));
 
-		MakeItem(screen, "Join_Snake", "OnButtonPressed_Join").Press();
-		MakeItem(screen, "Back", "OnButtonPressed_Back").Press();
-		MakeItem(screen, "Hidden", "OnButtonPressed_Hidden").Press();
+		SceneBuilder.Item(screen, "Join_Snake", screen, "OnButtonPressed_Join").Press();
+		SceneBuilder.Item(screen, "Back", screen, "OnButtonPressed_Back").Press();
+		SceneBuilder.Item(screen, "Hidden", screen, "OnButtonPressed_Hidden").Press();
 
 		Assert.Equal(new[] { "join Join_Snake", "back" }, calls);
 	}

@@ -91,8 +91,7 @@ public class NetworkTests : IDisposable
 	{
 		public static void Build(string[] args)
 		{
-			typeof(StartupOptions).GetField("fakeArgs", BindingFlags.NonPublic | BindingFlags.Static)
-				.SetValue(null, args.Length > 0 ? args : new[] { "-config", "SERVER_LISTENPORT_START 0;SERVER_LISTENPORT_END 0" });
+			SceneTests.CommandLine(args.Length > 0 ? args : new[] { "-config", "SERVER_LISTENPORT_START 0;SERVER_LISTENPORT_END 0" });
 			EngineStandIn.persistentDataPath = Path.Combine(Path.GetTempPath(), "network-tests");
 			SceneBuilder.Build();
 		}

@@ -111,13 +111,7 @@ public class StringUtils
 	{
 		// Zero counts as positive and gets "+".
 		char sign = timeSeconds < 0 ? '-' : '+';
-        int minutes;
-		
-		
-        if(timeSeconds > 0f)
-            minutes = Mathf.FloorToInt(Mathf.Abs(timeSeconds) / 60f);
-        else
-            minutes = Mathf.FloorToInt(Mathf.Abs(timeSeconds) / 60f);
+        int minutes = Mathf.FloorToInt(Mathf.Abs(timeSeconds) / 60f);
 
         // Sign is printed once; minutes and seconds use absolute values, e.g. -75.5 gives
         // "-1:15.50".

@@ -28,6 +28,7 @@ namespace uLink
 		static readonly Dictionary<NetworkViewID, NetworkView> views = new Dictionary<NetworkViewID, NetworkView>();
 		static readonly List<Connection> clients = new List<Connection>();
 		static readonly List<Message> buffered = new List<Message>();
+		static readonly Dictionary<(Type, string), MethodInfo> rpcMethods = new Dictionary<(Type, string), MethodInfo>();
 		static TcpListener listener;
 		static Connection server;
 		static object connectAttempt;
@@ -378,7 +379,15 @@ namespace uLink
 			if (!found) Debug.LogError("RPC " + message.name + " has no [RPC] method on " + view.name);
 		}
 
+		// Looked up once for each script type and name (null when the type has none).
 		static MethodInfo FindRPC(Type type, string name)
+		{
+			MethodInfo method;
+			if (!rpcMethods.TryGetValue((type, name), out method)) rpcMethods[(type, name)] = method = SearchRPC(type, name);
+			return method;
+		}
+
+		static MethodInfo SearchRPC(Type type, string name)
 		{
 			for (Type t = type; t != typeof(UnityEngine.MonoBehaviour); t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

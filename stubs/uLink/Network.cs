@@ -367,14 +367,7 @@ namespace uLink
 					values[i] = i == parameters.Length - 1 && parameters[i].ParameterType == typeof(NetworkMessageInfo)
 						? new NetworkMessageInfo(message.sender, message.timestamp)
 						: stream.ReadValue(parameters[i].ParameterType);
-				try
-				{
-					method.Invoke(script, values);
-				}
-				catch (TargetInvocationException e)
-				{
-					Debug.LogException(e.InnerException);
-				}
+				Messages.Invoke(script, method, values);
 			}
 			if (!found) Debug.LogError("RPC " + message.name + " has no [RPC] method on " + view.name);
 		}

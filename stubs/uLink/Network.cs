@@ -198,8 +198,7 @@ namespace uLink
 					else Execute(instantiate, prefab);
 					break;
 				case FrameKind.Destroy:
-					NetworkView view = FindView(new NetworkViewID(reader.ReadInt32()));
-					if (view != null) UnityEngine.Object.Destroy(view.gameObject);
+					Destroy(new NetworkViewID(reader.ReadInt32()));
 					break;
 				case FrameKind.Bye:
 					Closed(from, NetworkDisconnection.Disconnected);

@@ -21,6 +21,9 @@ namespace uLink
 			this.timestamp = timestamp;
 		}
 
+		// Reads the header that WriteHeader wrote.
+		protected Message(BinaryReader r) : this(new NetworkViewID(r.ReadInt32()), new NetworkPlayer(r.ReadInt32()), r.ReadDouble()) { }
+
 		public abstract byte[] ToFrame();
 
 		internal static byte[] Frame(FrameKind kind, System.Action<BinaryWriter> write)
@@ -72,12 +75,12 @@ namespace uLink
 			return Frame(FrameKind.RPC, w => { WriteHeader(w); w.Write(name); WriteBytes(w, args); w.Write(mode); w.Write(target.id); });
 		}
 
-		public static RPCMessage Read(BinaryReader r)
+		public RPCMessage(BinaryReader r) : base(r)
 		{
-			NetworkViewID viewID = new NetworkViewID(r.ReadInt32());
-			NetworkPlayer sender = new NetworkPlayer(r.ReadInt32());
-			double timestamp = r.ReadDouble();
-			return new RPCMessage(viewID, r.ReadString(), ReadBytes(r), sender, timestamp, r.ReadInt32(), new NetworkPlayer(r.ReadInt32()));
+			name = r.ReadString();
+			args = ReadBytes(r);
+			mode = r.ReadInt32();
+			target = new NetworkPlayer(r.ReadInt32());
 		}
 	}
 
@@ -114,15 +117,14 @@ namespace uLink
 			});
 		}
 
-		public static InstantiateMessage Read(BinaryReader r)
+		public InstantiateMessage(BinaryReader r) : base(r)
 		{
-			NetworkViewID viewID = new NetworkViewID(r.ReadInt32());
-			NetworkPlayer sender = new NetworkPlayer(r.ReadInt32());
-			double timestamp = r.ReadDouble();
-			NetworkPlayer owner = new NetworkPlayer(r.ReadInt32());
-			string prefabName = r.ReadString();
+			owner = new NetworkPlayer(r.ReadInt32());
+			prefabName = r.ReadString();
 			BitStream pose = new BitStream(ReadBytes(r));
-			return new InstantiateMessage(viewID, owner, prefabName, pose.ReadVector3(), pose.ReadQuaternion(), ReadBytes(r), sender, timestamp);
+			position = pose.ReadVector3();
+			rotation = pose.ReadQuaternion();
+			initialData = ReadBytes(r);
 		}
 	}
 }

@@ -187,12 +187,12 @@ namespace uLink
 					Broadcast("uLink_OnConnectedToServer", null);
 					break;
 				case FrameKind.RPC:
-					RPCMessage rpc = RPCMessage.Read(reader);
+					RPCMessage rpc = new RPCMessage(reader);
 					if (isServer) Route(rpc);
 					else Execute(rpc);
 					break;
 				case FrameKind.Instantiate:
-					InstantiateMessage instantiate = InstantiateMessage.Read(reader);
+					InstantiateMessage instantiate = new InstantiateMessage(reader);
 					GameObject prefab = EngineStandIn.FindPrefab(instantiate.prefabName);
 					if (prefab == null) Debug.LogError("Network.Instantiate: no prefab named " + instantiate.prefabName);
 					else Execute(instantiate, prefab);

@@ -288,14 +288,14 @@ namespace uLink
 			return views.TryGetValue(viewID, out view) && view ? view : null;
 		}
 
-		internal static void RPC(NetworkView view, string name, RPCMode mode, Type[] types, params object[] args)
+		internal static void RPC(NetworkView view, string name, RPCMode mode, params object[] args)
 		{
-			Send(new RPCMessage(view.viewID, name, Encode(types, args), player, time, (int)mode, NetworkPlayer.unassigned));
+			Send(new RPCMessage(view.viewID, name, Encode(args), player, time, (int)mode, NetworkPlayer.unassigned));
 		}
 
-		internal static void RPC(NetworkView view, string name, NetworkPlayer target, Type[] types, params object[] args)
+		internal static void RPC(NetworkView view, string name, NetworkPlayer target, params object[] args)
 		{
-			Send(new RPCMessage(view.viewID, name, Encode(types, args), player, time, -1, target));
+			Send(new RPCMessage(view.viewID, name, Encode(args), player, time, -1, target));
 		}
 
 		// Offline (and while connecting) the scripts call their *_RPC methods themselves, so an RPC
@@ -335,11 +335,11 @@ namespace uLink
 			if (mode != RPCMode.Others || message.sender != player) Execute(message);
 		}
 
-		static byte[] Encode(Type[] types, object[] args)
+		static byte[] Encode(object[] args)
 		{
 			BitStream stream = new BitStream(false);
 			for (int i = 0; i < args.Length; i++)
-				stream.WriteValue(args[i], types != null ? types[i] : args[i] != null ? args[i].GetType() : typeof(string));
+				stream.WriteValue(args[i], args[i] != null ? args[i].GetType() : typeof(string));
 			return stream.GetBytes();
 		}
 
@@ -396,7 +396,7 @@ namespace uLink
 		// server sends the instantiate to its clients and keeps it for those who join later.
 		public static GameObject Instantiate(NetworkPlayer owner, GameObject prefab, Vector3 position, Quaternion rotation, NetworkGroup group, params object[] initialData)
 		{
-			InstantiateMessage message = new InstantiateMessage(new NetworkViewID(lastAllocatedViewID + 1), owner, prefab.name, position, rotation, Encode(null, initialData), player, time);
+			InstantiateMessage message = new InstantiateMessage(new NetworkViewID(lastAllocatedViewID + 1), owner, prefab.name, position, rotation, Encode(initialData), player, time);
 			lastAllocatedViewID += prefab.GetComponentsInChildren<NetworkView>(true).Length;
 			if (isServer)
 			{

@@ -25,9 +25,8 @@ namespace uLink
 
 		public static NetworkView Find(NetworkViewID viewID) { return Network.FindView(viewID); }
 
-		public void RPC(string rpcName, RPCMode mode, params object[] args) { Network.RPC(this, rpcName, mode, null, args); }
-		public void RPC<T>(string rpcName, RPCMode mode, T arg) { Network.RPC(this, rpcName, mode, new[] { typeof(T) }, arg); }
-		public void RPC(string rpcName, NetworkPlayer target, params object[] args) { Network.RPC(this, rpcName, target, null, args); }
-		public void RPC<T>(string rpcName, NetworkPlayer target, T arg) { Network.RPC(this, rpcName, target, new[] { typeof(T) }, arg); }
+		public void RPC(string rpcName, RPCMode mode, params object[] args) { Network.RPC(this, rpcName, mode, args); }
+		public void RPC<T>(string rpcName, RPCMode mode, T arg) { Network.RPC(this, rpcName, mode, arg); }
+		public void RPC(string rpcName, NetworkPlayer target, params object[] args) { Network.RPC(this, rpcName, target, args); }
 	}
 }

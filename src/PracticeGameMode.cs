@@ -22,10 +22,10 @@ public class PracticeGameMode : GameMode
 	}
 
 	void Start () {
+		startTime = Time.time;
 	}
 	
 	public override float GetProgress () {
-		// startTime is never set here, so it stays 0.
 		return (Time.time - startTime) / 300f;
 	}
 	public override float GetMaxScore ()

@@ -54,7 +54,10 @@ public static class GameSceneBuilder
 		TutorialGameMode mode = Mode<TutorialGameMode>(GameModeType.Tutorial);
 		mode.allowsGameModeChange = false;
 		mode.goalPrefab = EngineStandIn.MakePrefab("TutorialGoal");
-		SceneBuilder.Child<CameraSettings>(mode.goalPrefab, "Camera").cameraLookAt = mode.goalPrefab.transform;
+		CameraSettings camera = SceneBuilder.Child<CameraSettings>(mode.goalPrefab, "Camera");
+		camera.cameraLookAt = mode.goalPrefab.transform;
+		camera.cameraPosition = SceneBuilder.Child<Transform>(camera.gameObject, "Position");
+		camera.cameraPosition.localPosition = new Vector3(0, 100, -300);
 		return mode.gameObject;
 	}
 

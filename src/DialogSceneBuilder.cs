@@ -13,7 +13,7 @@ public static class DialogSceneBuilder
 		NotificationDialog notification = Dialog<NotificationDialog>("NotificationDialog", "Close", "Ok");
 		notification.GetComponent<Dialog>().backClosesDialog = true;
 		notification.infoText = SceneBuilder.Text(notification.gameObject, "Info");
-		notification.buttonText = SceneBuilder.Text(notification.transform.Find("Ok").gameObject, "Text");
+		notification.buttonText = Label(notification, "Ok");
 		gui.notificationDialogPrefab = notification.gameObject;
 
 		gui.settingsDialogPrefab = Settings().gameObject;
@@ -29,8 +29,8 @@ public static class DialogSceneBuilder
 
 		TwoOptionsDialog twoOptions = Dialog<TwoOptionsDialog>("TwoOptionsDialog", "On{0}PressedHandler", "Button1", "Button2");
 		twoOptions.infoText = SceneBuilder.Text(twoOptions.gameObject, "Info");
-		twoOptions.button1Text = SceneBuilder.Text(twoOptions.transform.Find("Button1").gameObject, "Text");
-		twoOptions.button2Text = SceneBuilder.Text(twoOptions.transform.Find("Button2").gameObject, "Text");
+		twoOptions.button1Text = Label(twoOptions, "Button1");
+		twoOptions.button2Text = Label(twoOptions, "Button2");
 		gui.twoOptionsDialogPrefab = twoOptions.gameObject;
 
 		JoinIpDialog joinIp = Dialog<JoinIpDialog>("JoinIpDialog", "{0}", "Connect", "Close");
@@ -41,7 +41,7 @@ public static class DialogSceneBuilder
 		gui.gameModeDialogPrefab = Dialog<GameModeDialog>("GameModeDialog", "OnButtonPressed_{0}", "Snake", "Pingpong", "Collector").gameObject;
 
 		PracticeEndDialog end = Dialog<PracticeEndDialog>("PracticeEndDialog", "OnItemPressed_{0}", "Next", "Restart", "Menu");
-		end.nextText = SceneBuilder.Text(end.transform.Find("Next").gameObject, "Text");
+		end.nextText = Label(end, "Next");
 		end.menuObject = end.transform.Find("Menu").gameObject;
 		end.goldText = SceneBuilder.Text(end.gameObject, "Gold");
 		end.silverText = SceneBuilder.Text(end.gameObject, "Silver");
@@ -51,7 +51,7 @@ public static class DialogSceneBuilder
 		gui.practiceEndDialog = end.gameObject;
 
 		PracticeMedalDialog medal = Dialog<PracticeMedalDialog>("PracticeMedalDialog", "OnItemPressed_{0}", "Ok");
-		medal.buttonText = SceneBuilder.Text(medal.transform.Find("Ok").gameObject, "Text");
+		medal.buttonText = Label(medal, "Ok");
 		medal.titleText = SceneBuilder.Text(medal.gameObject, "Title");
 		medal.medalSprite = SceneBuilder.Sprite(medal.gameObject, "Medal");
 		gui.practiceMedalDialog = medal.gameObject;
@@ -70,14 +70,12 @@ public static class DialogSceneBuilder
 	}
 
 	/// <summary>
-	/// Each setting shows its value in a text; the arrows beside it are pressed on selection.
+	/// Each setting shows its value in its label; the arrows beside it are pressed on selection.
 	/// </summary>
 	static SettingsDialog Settings()
 	{
 		SettingsDialog settings = Dialog<SettingsDialog>("SettingsDialog", "OnButtonPressed_{0}", "Resolution", "Quality", "Language", "Music", "Fullscreen", "Ok", "Cancel");
 		GUIItem[] items = settings.GetComponentsInChildren<GUIItem>();
-		for (int i = 0; i < 5; i++)
-			SceneBuilder.Text(items[i].gameObject, "Text");
 		for (int i = 0; i < 3; i++)
 		{
 			items[i].nextItemLeft = Arrow(items[i], "Left");
@@ -89,6 +87,11 @@ public static class DialogSceneBuilder
 		settings.musicItem = items[3];
 		settings.fullscreenItem = items[4];
 		return settings;
+	}
+
+	static LocalizedText Label(Component dialog, string button)
+	{
+		return dialog.transform.Find(button + "/Text").GetComponent<LocalizedText>();
 	}
 
 	static GUIItem Arrow(GUIItem item, string side)

@@ -66,14 +66,18 @@ public static class SceneBuilder
 
 	/// <summary>
 	/// One GUIItem per name under parent, pressing the [Signal] method named by the format on
-	/// target, linked up and down in order; the first becomes the default selected item.
+	/// target, linked up and down in order; the first becomes the default selected item. Each shows
+	/// its label, the text named after the screen or dialog and the button (menumain/play,
+	/// dialog/settings/ok); a label's id with _info is the footer's help while it is selected.
 	/// </summary>
 	public static GUIItem[] Buttons(GameObject parent, GameObject target, string methodFormat, params string[] names)
 	{
+		string screen = target.name.StartsWith("GUIState_") ? target.name.Substring("GUIState_".Length) : "dialog/" + target.name.Replace("Dialog", "");
 		GUIItem[] items = new GUIItem[names.Length];
 		for (int i = 0; i < names.Length; i++)
 		{
 			items[i] = Item(parent, names[i], target, string.Format(methodFormat, names[i]));
+			items[i].contentText = Text(items[i].gameObject, "Text", (screen + "/" + names[i]).ToLower()).GetComponent<tk2dTextMesh>();
 			if (i > 0)
 			{
 				items[i].nextItemUp = items[i - 1];

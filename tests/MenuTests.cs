@@ -60,6 +60,24 @@ public class MenuTests : IDisposable
 		Assert.False(Display.gui.IsDialogActive);
 	}
 
+	static string[] Labels(GameObject screen)
+	{
+		return Array.ConvertAll(screen.GetComponentsInChildren<GUIItem>(), item => item.contentText.text);
+	}
+
+	[Fact]
+	public void ButtonsShowTheirLabelsAndTheFooterTheSelectedMenuButtonsHelp()
+	{
+		Assert.Equal(new[] { "Play", "Settings", "Credits", "Help", "Quit" }, Labels(Display.gui.fsm.currentState.gameObject));
+		Assert.Equal("Race alone, on one screen with friends, on the LAN or online", Display.gui.footerText.textMesh.text);
+		Keys("DownArrow");
+		Assert.Equal("Resolution, quality, language, music and fullscreen", Display.gui.footerText.textMesh.text);
+
+		Keys("Escape");
+		Assert.Equal(new[] { "Yes", "No" }, Labels(Display.gui.activeDialog.gameObject));
+		Assert.Equal("", Display.gui.footerText.textMesh.text);
+	}
+
 	[Fact]
 	public void DialogOverAnotherHidesItUntilItClosesAndDialogsHideTheLoadingOverlay()
 	{
@@ -108,12 +126,16 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void SettingsChangedInTheDialogAreKeptAfterARestart()
+	public void SettingsDialogShowsEachValueAndItsChangeAndTheChangesAreKeptAfterARestart()
 	{
 		Keys("DownArrow", "Return");
-		Assert.NotNull(Display.gui.activeDialog.GetComponent<SettingsDialog>());
+		SettingsDialog settings = Display.gui.activeDialog.GetComponent<SettingsDialog>();
+		GUIItem[] items = { settings.resolutionItem, settings.qualityItem, settings.languageItem, settings.musicItem, settings.fullscreenItem };
+		Assert.Equal(new[] { "Resolution: 1280 x 720", "Quality: Good", "Language: English", "Music: On", "Fullscreen: Off" }, Array.ConvertAll(items, item => item.contentText.text));
 		// Resolution one to the right, quality one up, music off, fullscreen on, Ok.
-		Keys("RightArrow", "DownArrow", "RightArrow", "DownArrow", "DownArrow", "Return", "DownArrow", "Return", "DownArrow", "Return");
+		Keys("RightArrow", "DownArrow", "RightArrow", "DownArrow", "DownArrow", "Return", "DownArrow", "Return");
+		Assert.Equal(new[] { "Resolution: 1920 x 1080", "Quality: Beautiful", "Language: English", "Music: Off", "Fullscreen: On" }, Array.ConvertAll(items, item => item.contentText.text));
+		Keys("DownArrow", "Return");
 		Assert.False(Display.gui.IsDialogActive);
 
 		EngineStandIn.Reset();

@@ -88,6 +88,7 @@ namespace uLink
 			player = NetworkPlayer.server;
 			Network.maxConnections = maxConnections;
 			listenPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+			MasterServer.Answer(listenPort);
 			Broadcast("uLink_OnServerInitialized", null);
 			return NetworkConnectionError.NoError;
 		}
@@ -237,6 +238,7 @@ namespace uLink
 		{
 			if (server != null) server.Close();
 			if (listener != null) listener.Stop();
+			MasterServer.StopAnswering();
 			server = null;
 			listener = null;
 			connectAttempt = null;

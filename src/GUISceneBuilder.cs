@@ -29,7 +29,7 @@ public static class GUISceneBuilder
 		Screen<GUIState_MenuPlayPractice>(gui, "OnButtonPressed_{0}", "Learn", "Drive", "Fly", "Build");
 		Screen<GUIState_MenuPlayLearn>(gui, "OnButtonPressed_{0}", "Drive", "Fly", "Build");
 		Screen<GUIState_MenuPlayOnline>(gui, "OnButtonPressed_Join", "JoinSnake", "JoinPingPong", "JoinCollector");
-		Screen<GUIState_MenuPlayLan>(gui, "OnButtonPressed_{0}", "Host", "Join");
+		Lan(gui);
 		PracticeTracks(gui);
 		Splitscreen(gui);
 		Screen<GUIState_MenuEnterRace>(gui);
@@ -47,6 +47,16 @@ public static class GUISceneBuilder
 		if (buttons.Length > 0)
 			SceneBuilder.Buttons(state.gameObject, state.gameObject, methodFormat, buttons);
 		return state;
+	}
+
+	static void Lan(GameObject gui)
+	{
+		GUIState_MenuPlayLan state = Screen<GUIState_MenuPlayLan>(gui, "OnButtonPressed_{0}", "Host", "Join");
+		state.joinItem = state.defaultSelectedItem.nextItemDown;
+		state.serverButtonPrefab = EngineStandIn.MakePrefab("ServerButton");
+		GUIItem button = state.serverButtonPrefab.AddComponent<GUIItem>();
+		button.infoTextId = "";
+		button.contentText = SceneBuilder.Child<tk2dTextMesh>(button.gameObject, "Text");
 	}
 
 	static void PracticeTracks(GameObject gui)

@@ -144,6 +144,14 @@ public class NetworkTests : IDisposable
 			return gui;
 		}
 		public static void Say(string text) { Game.chat.Send(text); }
+		public static void Quit() { uLink.Network.DisconnectImmediate(); }
+
+		// The texts of the LAN screen's server buttons.
+		public static string Servers()
+		{
+			GUIItem[] items = Array.FindAll(Display.gui.GetComponentsInChildren<GUIItem>(true), i => i.pressedSignal.method == "OnButtonPressed_Server");
+			return string.Join(";", Array.ConvertAll(items, i => i.contentText.text));
+		}
 		public static string Me() { return uLink.Network.player.ToString(); }
 		public static string Heard() { return string.Join(",", Game.chat.messages.ConvertAll(m => m.sender + ":" + m.text)); }
 
@@ -240,6 +248,32 @@ public class NetworkTests : IDisposable
 
 		client.Call("Keys", "Return\nReturn\ntype 127.0.0.1:" + port + "\nReturn");
 		RunUntil(() => (string)client.Call("Car") == "Car", server, client);
+	}
+
+	// Play > LAN lists the server found in the port range with its mode and players; picking it
+	// joins it; when it quits it leaves the list.
+	[Fact]
+	public void LanScreenListsTheServerFoundJoinsItWhenPickedAndDropsItWhenItQuits()
+	{
+		Peer server = new Peer(dedicated);
+		RunUntil(() => (string)server.Call("State") == "GameStateServerWaitingForPlayers WaitingForPlayers", server);
+		int port = (int)server.Call("Port");
+		Peer client = new Peer("-config", "SERVER_LISTENPORT_START " + port + ";SERVER_LISTENPORT_END " + port);
+		string listed = "127.0.0.1:" + port + "  WaitingForPlayers  0/4";
+
+		// Play > LAN, then the first server below Host and Join.
+		client.Call("Keys", "wait 0.5\nReturn\nDownArrow\nwait 0.1\nDownArrow\nReturn");
+		RunUntil(() => (string)client.Call("Servers") == listed, server, client);
+		client.Call("Keys", "DownArrow\nwait 0.1\nDownArrow\nReturn");
+		RunUntil(() => (string)client.Call("Car") == "Car" && (string)client.Call("Servers") == "", server, client);
+
+		// Leave the race, back to Play > LAN; the server quits.
+		client.Call("Keys", "P\nReturn\nReturn\nwait 0.5\nReturn");
+		RunUntil(() => (string)client.Call("Gui") == "GUIState_MenuPlayLan" && ((string)client.Call("Servers")).StartsWith("127.0.0.1:" + port + " "), server, client);
+		server.Call("Quit");
+		RunUntil(() => (string)client.Call("Servers") == "", server, client);
+		client.Call("Keys", "Escape");
+		RunUntil(() => (string)client.Call("Gui") == "GUIState_MenuPlay", client);
 	}
 
 	// A LAN host's player who scores in Collector is told so, as is the client.

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Application (Unity 4): a Linux player; Quit ends the frame loop.
+// Stand-in for UnityEngine.Application (Unity 4): a Linux player; Quit ends the frame loop. Started with -editor it
+// stands in for the Unity editor's play mode: isEditor is true for the whole run (EngineStandIn.editor sets it in tests).
 using System;
 using System.IO;
 
@@ -10,7 +11,7 @@ namespace UnityEngine
 		internal static bool quitCancelled;
 		static string m_PersistentDataPath;
 
-		public static bool isEditor { get { return false; } }
+		public static bool isEditor { get; internal set; } = Array.IndexOf(Environment.GetCommandLineArgs(), "-editor") >= 0;
 		public static bool isPlaying { get { return true; } }
 		public static bool isLoadingLevel { get { return false; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }

@@ -11,6 +11,7 @@
 //                               OnEnable run through each); they keep their names and leave the prefab registry.
 //   FeedInput(text)             queues input lines as if typed on standard input (the language: see Input.cs).
 //   persistentDataPath          points Application.persistentDataPath (and PlayerPrefs) at another folder.
+//   editor                      Application.isEditor: the Unity editor's play mode (true when started with -editor).
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
@@ -23,6 +24,12 @@ namespace UnityEngine
 		{
 			get { return Application.persistentDataPath; }
 			set { Application.persistentDataPath = value; }
+		}
+
+		public static bool editor
+		{
+			get { return Application.isEditor; }
+			set { Application.isEditor = value; }
 		}
 
 		public static void Run()
@@ -45,7 +52,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Fixed steps and FixedUpdate, Start, Update, coroutines, LateUpdate, deferred destroys, end-of-frame coroutines.
+		// Fixed steps and FixedUpdate, Start, Update, coroutines, LateUpdate, OnGUI, deferred destroys, end-of-frame coroutines.
 		public static bool Frame(float deltaTime)
 		{
 			Time.frameCount++;
@@ -67,6 +74,7 @@ namespace UnityEngine
 			Call("Update");
 			Coroutines.ResumeFrame();
 			Call("LateUpdate");
+			OnGUI();
 			Scene.ProcessDestroys();
 			Coroutines.ResumeEndOfFrame();
 			Scene.ProcessDestroys();
@@ -92,6 +100,18 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour mb in Scene.LiveScripts())
 				if (mb.isLive && mb.started && !mb.destroyed) Messages.Call(mb, message);
+		}
+
+		// OnGUI with Event.current: once for this frame's wheel turn, then for Repaint.
+		static void OnGUI()
+		{
+			if (Input.wheel != 0f)
+			{
+				Event.current = new Event(EventType.ScrollWheel, new Vector2(0f, Input.wheel));
+				Call("OnGUI");
+			}
+			Event.current = new Event(EventType.Repaint, Vector2.zero);
+			Call("OnGUI");
 		}
 
 		// OnApplicationQuit to every script; unless one cancelled, every object is destroyed and the loop ends.

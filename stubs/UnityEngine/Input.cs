@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input (Unity 4): the keyboard and gamepads, driven by text lines.
+// Stand-in for UnityEngine.Input and Event (Unity 4): the keyboard, the mouse and gamepads, driven by text lines.
 // Lines come from standard input (a background reader) or EngineStandIn.FeedInput; at most one line is
 // taken per frame. Empty lines and lines starting with # are skipped. The language:
 //   Return / LeftShift D      KeyCode names pressed together for one frame (down, then up the next frame)
@@ -9,6 +9,10 @@
 //   pad 1 Button0 [Button1]   its buttons pressed for one frame (KeyCode Joystick1Button0 and JoystickButton0)
 //   pad 1 hold Button0        held;  pad 1 release Button0  let go
 //   pad 1 axis 2 -1           its axis 2 stays at -1 until set again; Input.GetAxisRaw("Joy1Axis2")
+//   mouse 640 360             the pointer moves to pixel (640, 360), 0 0 the bottom left (Input.mousePosition); it starts
+//                             at the screen's centre
+//   Mouse0 / hold Mouse1      the mouse buttons are the keys Mouse0 (left) and Mouse1 (right): Input.GetMouseButton*
+//   wheel -1                  the wheel turns: OnGUI gets Event.current of type ScrollWheel, delta (0, -1); negative is up
 // Key names are case-insensitive; an unknown word is reported and skipped.
 using System;
 using System.Collections.Concurrent;
@@ -29,17 +33,19 @@ namespace UnityEngine
 		static readonly string[] padNames = new string[4];
 		static readonly float[,] axes = new float[4, 20];
 		static float waitUntil;
+		static Vector3? pointer;
+		internal static float wheel;
 		static Thread reader;
 
 		public static string inputString { get; private set; } = "";
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 mousePosition { get { return pointer ?? new Vector3(Screen.width / 2, Screen.height / 2, 0f); } }
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
 		// Names of the plugged pads by number (index 0 is pad 1); an unplugged slot below a plugged one is "".
 		public static string[] GetJoystickNames()
@@ -87,6 +93,8 @@ namespace UnityEngine
 			Array.Clear(axes, 0, axes.Length);
 			waitUntil = 0f;
 			inputString = "";
+			pointer = null;
+			wheel = 0f;
 		}
 
 		// At the start of a frame: last frame's taps go up, then one line is taken unless a wait runs.
@@ -95,6 +103,7 @@ namespace UnityEngine
 			down.Clear();
 			up.Clear();
 			inputString = "";
+			wheel = 0f;
 			foreach (KeyCode k in tapped) Release(k);
 			tapped.Clear();
 			if (Time.time < waitUntil) return;
@@ -118,6 +127,8 @@ namespace UnityEngine
 			else if (cmd == "release" && w.Length == 1) foreach (KeyCode k in new List<KeyCode>(held)) Release(k);
 			else if (cmd == "release") Keys(w, 1, null, Release);
 			else if (cmd == "pad") Pad(w);
+			else if (cmd == "mouse" && w.Length == 3) pointer = new Vector3(ParseFloat(w[1]), ParseFloat(w[2]), 0f);
+			else if (cmd == "wheel") wheel = ParseFloat(w.Length > 1 ? w[1] : "0");
 			else Keys(w, 0, null, Tap);
 		}
 
@@ -195,13 +206,18 @@ namespace UnityEngine
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
+	// The event OnGUI is called for; EngineStandIn calls it once for a wheel turn, then for Repaint, each frame.
 	public sealed partial class Event
 	{
-		static readonly Event repaint = new Event();
+		public static Event current { get; internal set; } = new Event(EventType.Repaint, Vector2.zero);
+		public EventType type { get; private set; }
+		public Vector2 delta { get; private set; }
 
-		public static Event current { get { return repaint; } }
-		public EventType type { get { return EventType.Repaint; } }
-		public Vector2 delta { get { return Vector2.zero; } }
+		internal Event(EventType type, Vector2 delta)
+		{
+			this.type = type;
+			this.delta = delta;
+		}
 	}
 
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8 }

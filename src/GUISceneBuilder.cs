@@ -38,7 +38,10 @@ public static class GUISceneBuilder
 		Paused(gui);
 		Screen<GUIState_RaceLeave>(gui);
 		Screen<GUIState_Shutdown>(gui);
-		SceneBuilder.Child<EditorCameraSettings>(Screen<GUIState_TrackEditor>(gui).gameObject, "EditorCamera").gameObject.AddComponent<CameraSettings>();
+		CameraSettings editorCamera = SceneBuilder.Child<EditorCameraSettings>(Screen<GUIState_TrackEditor>(gui).gameObject, "EditorCamera").gameObject.AddComponent<CameraSettings>();
+		editorCamera.cameraLookAt = editorCamera.transform;
+		editorCamera.cameraPosition = SceneBuilder.Child<Transform>(editorCamera.gameObject, "Position");
+		editorCamera.cameraPosition.localPosition = new Vector3(0, 40, -80);
 	}
 
 	static T Screen<T>(GameObject gui, string methodFormat = null, params string[] buttons) where T : GUIState

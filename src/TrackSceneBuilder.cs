@@ -121,12 +121,15 @@ public static class TrackSceneBuilder
 		Shape(TrackShapeType.MediumWall, true);
 		Shape(TrackShapeType.MediumWallWithAttachments, true).attachments.Add(TrackAttachmentType.ButtonCenter);
 		Shape(TrackShapeType.Gap, false);
+		Shape(TrackShapeType.NarrowWall, true);
 		Prefab(TrackPrefabType.GapStart, TrackShapeType.Undefined, TrackShapeType.Gap);
 		Prefab(TrackPrefabType.GapEnd, TrackShapeType.Undefined, TrackShapeType.Undefined);
 		Prefab(TrackPrefabType.DefaultToWall, TrackShapeType.Medium, TrackShapeType.MediumWall);
 		Prefab(TrackPrefabType.WallToDefault, TrackShapeType.MediumWall, TrackShapeType.Medium);
 		Prefab(TrackPrefabType.DefaultToWallWithAttachments, TrackShapeType.Medium, TrackShapeType.MediumWallWithAttachments);
 		Prefab(TrackPrefabType.WallWithAttachmentsToDefault, TrackShapeType.MediumWallWithAttachments, TrackShapeType.Medium);
+		Prefab(TrackPrefabType.DefaultToNarrow, TrackShapeType.Medium, TrackShapeType.NarrowWall);
+		Prefab(TrackPrefabType.NarrowToDefault, TrackShapeType.NarrowWall, TrackShapeType.Medium);
 
 		Attachment(TrackAttachmentType.StartCap, TrackAttachmentPosition.Start);
 		Attachment(TrackAttachmentType.StartLights, TrackAttachmentPosition.Start);
@@ -142,6 +145,9 @@ public static class TrackSceneBuilder
 			prefab.AddComponent<BoxCollider>().size = new Vector3(15, 5, 2);
 			prefab.AddComponent<TrackAttachmentWall>().clip = SceneBuilder.clip;
 		}
+		// Blank placeholders for the attachments the editor offers besides those above.
+		foreach (TrackAttachmentType plain in new TrackAttachmentType[] { TrackAttachmentType.Reverb, TrackAttachmentType.Tunnel, TrackAttachmentType.Tunnel2, TrackAttachmentType.ObstacleVent, TrackAttachmentType.Info, TrackAttachmentType.TrackEnergy, TrackAttachmentType.Spine, TrackAttachmentType.JumpSnake })
+			Attachment(plain, TrackAttachmentPosition.Center);
 
 		Trigger(TrackButtonType.Up, TrackAttachmentType.None, TrackAttachmentType.None);
 		Trigger(TrackButtonType.Down, TrackAttachmentType.None, TrackAttachmentType.None);
@@ -229,9 +235,11 @@ public static class TrackSceneBuilder
 	{
 		EnvironmentObjectDefinition rock = Environment(environment, EnvironmentObjectType.Rock, EnvironmentPositionType.Random);
 		rock.prefab.tag = "Rock";
-		rock.prefab.AddComponent<SphereCollider>().radius = 20;
 		rock.prefab.AddComponent<Rock>();
-		SceneBuilder.Child<MeshRenderer>(rock.prefab, "Model").sharedMaterial = SceneBuilder.material;
+		// The collider is on the model, under the rock: the editor removes the rock the pointer hits through its parent.
+		MeshRenderer model = SceneBuilder.Child<MeshRenderer>(rock.prefab, "Model");
+		model.sharedMaterial = SceneBuilder.material;
+		model.gameObject.AddComponent<SphereCollider>().radius = 20;
 		rock.randomXRotation = rock.randomYRotation = rock.randomZRotation = 360;
 		rock.maxScale = 3;
 	}

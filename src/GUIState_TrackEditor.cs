@@ -33,9 +33,8 @@ public class GUIState_TrackEditor : GUIState
     {
         get
         {
-            // CircularModulo is given Length - 1, so with four shapes the index wraps over 0..2
-            // and MediumWallWithAttachments is never chosen (index 5 gives 5 % 3 = 2).
-            int i = CircularModulo(currentTackShapeTypeIndex, trackShapeTypes.Length - 1);
+            // Wraps over all four shapes: index 5 gives 5 % 4 = 1.
+            int i = CircularModulo(currentTackShapeTypeIndex, trackShapeTypes.Length);
             return trackShapeTypes[i];
         }
     }
@@ -335,11 +334,10 @@ public class GUIState_TrackEditor : GUIState
             {
                 SceneEditor.selectedElement = Track.manager.lastElement;
             }
-            // Checks the selected piece against the first one, but always removes the last piece,
-            // not the selected one.
+            // Removes the selected piece, unless it is the first one.
             if (Input.GetKeyDown(KeyCode.R) && SceneEditor.selectedElement != Track.manager.trackElements[0])
             {
-                Track.manager.DestroyElement(Track.manager.lastElement);
+                Track.manager.DestroyElement(SceneEditor.selectedElement);
             }
 
         }

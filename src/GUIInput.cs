@@ -48,10 +48,10 @@ public class GUIInput : MonoBehaviour
         {
             char c = s[i];
 
-            // Checked before appending, so the text can reach maxInputCount + 1 characters.
-            if (inputText.Length > maxInputCount)
+            // A full text takes no more characters, but Backspace still removes one.
+            if (inputText.Length >= maxInputCount && c != 8)
             {
-                break;
+                continue;
             }
 
             string addString = c.ToString();

@@ -104,10 +104,10 @@ public class TrackEditorMenuDialog : MonoBehaviour {
                 Display.gui.ShowDialogFromPrefab(saveDialog);
                 return;
             case SaveType.QuickSave:
-                // With no name, the Save As dialog is shown, but execution still falls through and
-                // writes a file under the empty name.
+                // With no name, the Save As dialog is shown instead, and nothing is written here.
                 if (string.IsNullOrEmpty(filename)) {
                     Save(SaveType.SaveAs);
+                    return;
                 }
                 break;
             case SaveType.TempSave:

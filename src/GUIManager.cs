@@ -186,6 +186,15 @@ public class GUIManager : MonoBehaviour
 
         // Dialogs stack; only the newest is shown and earlier ones are hidden until it closes.
         dialogQueue.Add(dialogInstance);
+        // Closing destroys the dialog and reactivates the next on the stack at the end of the
+        // frame, after this close has finished. Added once, not each time the dialog is shown again.
+        dialogInstance.OnClose += () =>
+        {
+            Destroy(dialogInstance.gameObject);
+            activeDialog = null;
+            this.DoActionAtEndOfFrame(() => ActivateLastDialog());
+            dialogQueue.Remove(dialogInstance);  
+        };
         ActivateLastDialog();
 
         return dialogInstance;
@@ -202,15 +211,6 @@ public class GUIManager : MonoBehaviour
         }
         Dialog dialog = dialogQueue[dialogQueue.Count-1];
         dialog.gameObject.SetActive(true);
-        // Closing destroys the dialog and reactivates the next on the stack at the end of the
-        // frame, after this close has finished.
-        dialog.OnClose += () =>
-        {
-            Destroy(dialog.gameObject);
-            activeDialog = null;
-            this.DoActionAtEndOfFrame(() => ActivateLastDialog());
-            dialogQueue.Remove(dialog);  
-        };
 
         // The previous dialog is deactivated, not closed; it returns when the one above it closes.
         if (activeDialog)

@@ -111,7 +111,7 @@ public static class DialogSceneBuilder
 		Set(save, "guiInput", input);
 		Set(save, "confirmDialog", confirm);
 
-		GameObject load = Dialog<TrackEditorLoadDialog>("TrackEditorLoadDialog", "{0}", "Load", "Cancel").gameObject;
+		TrackEditorLoadDialog load = LoadDialog();
 
 		TrackEditorMenuDialog menu = Dialog<TrackEditorMenuDialog>("TrackEditorMenuDialog", null);
 		SceneBuilder.Buttons(SceneBuilder.Child<Transform>(menu.gameObject, "Menu").gameObject, menu.gameObject, "{0}", "Practice", "New", "Save", "SaveAs", "Load", "Exit");
@@ -119,8 +119,28 @@ public static class DialogSceneBuilder
 		foreach (string field in new string[] { "_modeText", "_attachmentText", "_allAttachmentText", "_selectedSpecialShape" })
 			Set(feedback, field, SceneBuilder.Text(feedback.gameObject, field));
 		Set(menu, "_saveDialog", save.gameObject);
-		Set(menu, "_loadDialog", load);
+		Set(menu, "_loadDialog", load.gameObject);
 		return menu;
+	}
+
+	/// <summary>
+	/// Cancel, then the buttons the dialog fills with the saved tracks, each pressing Load; Cancel
+	/// comes first so that the hidden buttons at the end never cut it off.
+	/// </summary>
+	static TrackEditorLoadDialog LoadDialog()
+	{
+		TrackEditorLoadDialog load = Dialog<TrackEditorLoadDialog>("TrackEditorLoadDialog", "{0}", "Cancel");
+		load.levelButtons = new GameObject[8];
+		GUIItem above = load.GetComponent<Dialog>().defaultSelectedItem;
+		for (int i = 0; i < load.levelButtons.Length; i++)
+		{
+			GUIItem button = SceneBuilder.Item(load.gameObject, "Track" + i, load.gameObject, "Load");
+			button.contentText = SceneBuilder.Child<tk2dTextMesh>(button.gameObject, "Name");
+			button.nextItemUp = above;
+			above = above.nextItemDown = button;
+			load.levelButtons[i] = button.gameObject;
+		}
+		return load;
 	}
 
 	/// <summary>

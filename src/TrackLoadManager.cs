@@ -51,6 +51,9 @@ public static class TrackLoadManager
 	public static TrackData GetDataFromResources(string trackName)
 	{
 		TextAsset asset = (TextAsset)Resources.Load(trackName, typeof(TextAsset));
+		// A track loaded from the user's files is not in Resources: its own data holds its medal times.
+		if (asset == null && trackName == loadedTrackName)
+			return loadedTrack;
 		return Read(asset.text);
 	}
 

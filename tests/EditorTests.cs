@@ -30,8 +30,9 @@ public class EditorTests : IDisposable
 		SceneEditor.editorActive = false;
 		SceneEditor.trackCurve = SceneEditor.trackSlope = 0;
 		GUIState_TrackEditor.editMode = TrackEditMode.Track;
-		if (Directory.Exists(EngineStandIn.persistentDataPath))
-			Directory.Delete(EngineStandIn.persistentDataPath, true);
+		Directory.Delete(EngineStandIn.persistentDataPath, true);
+		// Back to the player's folder, so that nothing later writes into the deleted one again.
+		EngineStandIn.persistentDataPath = null;
 	}
 
 	/// <summary>

@@ -62,6 +62,16 @@ public class InputManager : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// A new scene starts from the keyboard alone; the pads plugged in are added on the first poll.
+	/// </summary>
+	void Awake() {
+		inputDevices = new List<InputDevice> { new InputDevice(InputDeviceConfig.keyboard, "Keyboard", 0) };
+		activeDevice = inputDevices[0];
+		useDisabledDevices = false;
+		polledFrame = -1;
+	}
+
 	void Update() {
 		Poll();
 	}

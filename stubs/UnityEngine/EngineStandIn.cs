@@ -2,7 +2,8 @@
 //   Run()                       runs frames until Application.Quit, paced at Application.targetFrameRate (60 when unset),
 //                               reading input lines from standard input; Ctrl+C closes the window (Application.Quit).
 //   Frame(deltaTime)            runs exactly one frame of that length (tests); false once the application has quit.
-//   Reset()                     an empty scene (tests): destroys every object, clears time, input, prefabs and quit.
+//   Reset()                     an empty scene (tests): destroys every object, clears time, input, prefabs and quit,
+//                               and restarts Random's sequence from a fixed seed.
 //   MakePrefab(name)            a GameObject kept out of the scene: none of its scripts run, FindObjectOfType does not
 //                               see it; parent new objects under it before adding their components. Instantiate gives
 //                               a live copy. Registered under its name for FindPrefab and Resources.Load.
@@ -131,6 +132,7 @@ namespace UnityEngine
 			Scene.Clear();
 			Time.Reset();
 			Input.Reset();
+			Random.Reset();
 			Application.quitRequested = false;
 			Application.quitCancelled = false;
 		}

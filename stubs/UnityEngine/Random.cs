@@ -5,6 +5,9 @@ namespace UnityEngine
 	{
 		static System.Random random = new System.Random();
 
+		// EngineStandIn.Reset: each scene of the tests draws the same sequence, whatever drew before.
+		internal static void Reset() { random = new System.Random(0); }
+
 		// Max is exclusive for ints, inclusive for floats, as Unity's.
 		public static int Range(int min, int max) { return max <= min ? min : random.Next(min, max); }
 		public static float Range(float min, float max) { return min + (max - min) * (float)random.NextDouble(); }

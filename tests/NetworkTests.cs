@@ -11,10 +11,16 @@ using Xunit;
 
 public class NetworkTests : IDisposable
 {
+	// The peers of the running test, each closed when it ends.
+	static readonly List<Peer> peers = new List<Peer>();
+
 	public NetworkTests() { EngineStandIn.Reset(); }
 
 	public void Dispose()
 	{
+		foreach (Peer peer in peers)
+			peer.Call("Quit");
+		peers.Clear();
 		uLink.Network.DisconnectImmediate();
 		EngineStandIn.Reset();
 	}
@@ -81,7 +87,11 @@ public class NetworkTests : IDisposable
 	{
 		readonly Type scene = new PeerContext().LoadFromAssemblyName(typeof(PeerScene).Assembly.GetName()).GetType(typeof(PeerScene).FullName);
 
-		public Peer(params string[] args) { Call("Build", (object)args); }
+		public Peer(params string[] args)
+		{
+			peers.Add(this);
+			Call("Build", (object)args);
+		}
 
 		public object Call(string method, params object[] args) { return scene.GetMethod(method).Invoke(null, args); }
 	}
@@ -286,7 +296,8 @@ public class NetworkTests : IDisposable
 		client.Call("Join", (int)host.Call("Port"));
 		RunUntil(() => (string)host.Call("State") == "GameStateServerWaitingForGameMode None", host, client);
 		host.Call("PlayCollectorWithoutIntro");
-		RunUntil(() => (string)host.Call("State") == "GameStateServerRace Collector", host, client);
+		// The client's player is told of the point only once it is there.
+		RunUntil(() => (string)host.Call("State") == "GameStateServerRace Collector" && (string)client.Call("Car") != "none", host, client);
 
 		host.Call("Score");
 		RunUntil(() => (string)client.Call("Message") == "Player 1 scored!", host, client);

@@ -22,6 +22,7 @@ public class MenuTests : IDisposable
 		EngineStandIn.Reset();
 		SceneTests.CommandLine();
 		Directory.Delete(userFolder, true);
+		EngineStandIn.persistentDataPath = null;
 	}
 
 	/// <summary>

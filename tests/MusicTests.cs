@@ -21,6 +21,7 @@ public class MusicTests : IDisposable
 	{
 		EngineStandIn.Reset();
 		Directory.Delete(userFolder, true);
+		EngineStandIn.persistentDataPath = null;
 	}
 
 	static MusicSongStateDefinition State(string name)

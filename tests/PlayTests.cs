@@ -25,6 +25,7 @@ public class PlayTests : IDisposable
 		EngineStandIn.Reset();
 		if (Directory.Exists(EngineStandIn.persistentDataPath))
 			Directory.Delete(EngineStandIn.persistentDataPath, true);
+		EngineStandIn.persistentDataPath = null;
 	}
 
 	static void RunUntil(Func<bool> done, float step = 0.1f)

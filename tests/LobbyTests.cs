@@ -77,11 +77,11 @@ public class LobbyTests : IDisposable
 			SceneTests.CommandLine("-config", "MASTER_IS_DYNAMIC true;MASTER_DYNAMIC_LIST_URL \"http://127.0.0.1:7193/masterservers_{VERSION}.txt?{CACHE_ID}\"");
 			SceneBuilder.Build();
 			// Game time keeps pace with real time: the list's download and the pings have real-time answers.
-			for (int i = 0; i < 1000 && !LobbyClient.isConnected; i++)
+			RealTime.StepUntil(() => LobbyClient.isConnected, () =>
 			{
 				Thread.Sleep(10);
 				EngineStandIn.Frame(0.01f);
-			}
+			});
 		}
 
 		Assert.Equal("127.0.0.1:7100", LobbyClient.address);

@@ -192,11 +192,11 @@ public class MenuTests : IDisposable
 			UnityEngine.Object.FindObjectOfType<Screenshot>().shotWidth = 64;
 			string folder = Path.Combine(userFolder, "Screenshots", DateTime.Now.ToString("yyyy-MM-dd"));
 			Keys("F12", "wait 1", "F12");
-			for (int i = 0; i < 100 && !File.Exists(Path.Combine(folder, "Screenshot_0002.jpg")); i++)
+			RealTime.StepUntil(() => File.Exists(Path.Combine(folder, "Screenshot_0002.jpg")), () =>
 			{
 				System.Threading.Thread.Sleep(20);
 				SceneTests.Frames(1);
-			}
+			});
 
 			byte[] picture = File.ReadAllBytes(Path.Combine(folder, "Screenshot_0001.jpg"));
 			Assert.Equal(new byte[] { 0xFF, 0xD8 }, new byte[] { picture[0], picture[1] });

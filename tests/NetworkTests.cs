@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -179,13 +178,11 @@ public class NetworkTests : IDisposable
 	// Without peers, frames of this context's game.
 	static void RunUntil(Func<bool> done, params Peer[] peers)
 	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done())
+		Assert.True(RealTime.StepUntil(done, () =>
 		{
-			Assert.True(clock.Elapsed.TotalSeconds < 10, "the peers did not get there in time");
 			foreach (Peer peer in peers) peer.Call("Frame");
 			if (peers.Length == 0) PeerScene.Frame();
-		}
+		}), "the peers did not get there in time");
 	}
 
 	// A host, a client that makes it restart and pick a mode, a late joiner that gets the buffered

@@ -12,8 +12,9 @@ public class Pillar : uLink.MonoBehaviour {
     {
         TrackElement te = transform.root.GetComponent<TrackElement>();
 
-        // Middle section index, rounded up: 5 sections give index 3, and 4 give index 2.
-        int midIndex = Mathf.CeilToInt(te.sections.Length / 2f);
+        // Middle section index, as the pillar is placed: 5 sections give index 2, 4 give index 2
+        // and 1 gives index 0.
+        int midIndex = Mathf.FloorToInt(te.sections.Length / 2f);
         Matrix4x4 mat = te.transform.localToWorldMatrix * te.sections[midIndex];
         Vector3 forward = mat.MultiplyVector(Vector3.forward);
         Vector3 normal = mat.MultiplyVector(Vector3.up);

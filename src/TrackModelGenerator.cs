@@ -323,9 +323,8 @@ public class TrackModelGenerator : uLink.MonoBehaviour
 		if (attachmentDefinition.count > 1)
 		{
 			// Repeating attachments are scaled by path length, with definition.count per 150
-			// units; 300 units with count 2 gives 4. The result can round to 0, which leaves
-			// attachmentObj null for the code below.
-			count = Mathf.RoundToInt(TrackUtils.CalculateSectionLength(sections) / 150f * attachmentDefinition.count);
+			// units; 300 units with count 2 gives 4. A piece too short for one still gets one.
+			count = Mathf.Max(1, Mathf.RoundToInt(TrackUtils.CalculateSectionLength(sections) / 150f * attachmentDefinition.count));
 		}
 		
 		for (int i = 0; i < count; i++)

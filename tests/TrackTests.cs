@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +11,19 @@ public class TrackTests
 	{
 		TrackScene.Build();
 		EngineStandIn.persistentDataPath = Path.Combine(Path.GetTempPath(), "track-tests");
+	}
+
+	/// <summary>
+	/// Runs the frames and gives back what the engine logged meanwhile.
+	/// </summary>
+	static string Logged(Action run)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter stdout = System.Console.Out;
+		System.Console.SetOut(log);
+		try { run(); }
+		finally { System.Console.SetOut(stdout); }
+		return log.ToString();
 	}
 
 	static void LoadAndWait(System.Action load)
@@ -165,5 +180,32 @@ public class TrackTests
 		}
 		TrackScene.BuildQueued();
 		Assert.Equal(3, Track.manager.trackElementCount);
+	}
+
+	[Fact]
+	public void ShortPieceGetsOneRepeatingAttachmentAndThePillarFollowsTheMiddleSection()
+	{
+		for (int i = 0; i < 20 && Track.builder.builderEnabled; i++)
+			EngineStandIn.Frame(0.1f);
+		Track.builder.EnableBuilder(true);
+		TrackAttachmentDefinition tunnel = Track.definitions.GetAttachment(TrackAttachmentType.Tunnel);
+		tunnel.count = 2;
+		tunnel.forcePillar = true;
+		List<TrackAttachmentType> tunnels = new List<TrackAttachmentType>() { TrackAttachmentType.Tunnel };
+		Track.queue.RequestGenerated(0.4f, 0, 0, 100, tunnels);
+		Track.queue.RequestGenerated(0.8f, 0, 0, 35, tunnels);
+		// The guide lines are also drawn while each piece is built.
+		string log = Logged(TrackScene.BuildQueued);
+
+		Assert.DoesNotContain("Exception", log);
+		Assert.Equal(2, Track.manager.trackElementCount);
+		Assert.True(Track.manager.lastElement.HasAttachment(TrackAttachmentType.Tunnel));
+		// The pillar follows the section it stands on, the middle one of an odd count.
+		TrackElement piece = Track.manager.firstElement;
+		Pillar pillar = piece.GetComponentInChildren<Pillar>();
+		Assert.Equal(1, piece.sections.Length % 2);
+		Matrix4x4 mid = piece.transform.localToWorldMatrix * piece.sections[piece.sections.Length / 2];
+		Quaternion along = Quaternion.LookRotation(mid.MultiplyVector(Vector3.forward), mid.MultiplyVector(Vector3.up)) * Quaternion.Euler(0, 90, 0);
+		Assert.True(Vector3.Angle(along * Vector3.forward, pillar.rotationObject.forward) < 0.1f);
 	}
 }

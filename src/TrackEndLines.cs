@@ -57,15 +57,14 @@ public class TrackEndLines : uLink.MonoBehaviour {
 		//get sections and shapeType
 		UpdateSectionsAndShape();
 		
-		// Empty arrays make SetColorsAndPoints produce no points, so the line is shrunk to its
-		// minimum two points.
+		// Empty arrays give no points, so the line is shrunk to its minimum two points.
 		if(sections.Length == 0 || shapeType == TrackShapeType.Undefined || !enabled || !Track.manager.lastElement) { //not showing preview
 			
 			points = new Vector3[0];
 			colors = new Color[0];
 		}
-		
-		SetColorsAndPoints( ref points, ref colors);
+		else
+			SetColorsAndPoints( ref points, ref colors);
 		
 		// Vectrosity needs at least two points, so two is the smallest size the line is resized
 		// to.

@@ -13,6 +13,12 @@ public class Rock : MonoBehaviour
 		HandleOnStyleChange(Game.styleManager.currentStyle);
     }
 
+    void OnDestroy()
+    {
+		if (Game.styleManager)
+			Game.styleManager.OnStyleChange -= HandleOnStyleChange;
+    }
+
 	void HandleOnStyleChange (Style style)
 	{
 		// Objects named "Preview" keep their own colour.

@@ -60,8 +60,7 @@ public class TrackElement : uLink.MonoBehaviour
 
 			id++;
 
-			// The id > 0 test means index 0 is never returned as a neighbour. PreviousElement of
-			// the second element is therefore null.
+			// The id > 0 test means index 0 is never returned as the next element.
 			if (id > 0 && id < Track.manager.trackElementCount) return Track.manager.trackElements[id];
 			else return null;
 		}
@@ -74,7 +73,7 @@ public class TrackElement : uLink.MonoBehaviour
 
 			id--;
 
-			if (id > 0 && id < Track.manager.trackElementCount) return Track.manager.trackElements[id];
+			if (id >= 0 && id < Track.manager.trackElementCount) return Track.manager.trackElements[id];
 			else return null;
 		}
 	}
@@ -174,7 +173,7 @@ public class TrackElement : uLink.MonoBehaviour
 		RefreshCheckResults();
 		
 		// Events are subscribed only after the model exists, because the handlers read trackData
-		// and endPoint. The style subscription is never removed in OnDestroy.
+		// and endPoint. Both subscriptions are removed in OnDestroy.
 		Track.manager.AddElement(this);
 		Track.manager.OnTrackDirectionChange += OnTrackDirectionChange;
 
@@ -228,6 +227,9 @@ public class TrackElement : uLink.MonoBehaviour
 
 			Track.manager.OnTrackDirectionChange -= OnTrackDirectionChange;
 		}
+
+		if (Game.styleManager)
+			Game.styleManager.OnStyleChange -= HandleOnStyleChange;
 	}
 
 	private List<Vehicle> touchVehicles = new List<Vehicle>();
@@ -326,11 +328,12 @@ public class TrackElement : uLink.MonoBehaviour
 
 	/// <summary>
 	/// Returns 1 only for an outer direction (plus or minus 2) whose best corrected request still
-	/// needs correction. Every other case returns 0.
+	/// needs correction. Every other case, also an empty request list, returns 0.
 	/// </summary>
 	public int GetTriggerBoostDir(int dir)
 	{
-		if ((Track.manager.lastElement.GetNextElementRequestCorrected(dir)[0] as DynamicTrackRequest).isCorrected)
+		List<TrackRequest> requests = Track.manager.lastElement.GetNextElementRequestCorrected(dir);
+		if (requests.Count == 0 || (requests[0] as DynamicTrackRequest).isCorrected)
 		{
 			//Dir ok
 		}

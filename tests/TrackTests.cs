@@ -208,4 +208,35 @@ public class TrackTests
 		Quaternion along = Quaternion.LookRotation(mid.MultiplyVector(Vector3.forward), mid.MultiplyVector(Vector3.up)) * Quaternion.Euler(0, 90, 0);
 		Assert.True(Vector3.Angle(along * Vector3.forward, pillar.rotationObject.forward) < 0.1f);
 	}
+
+	[Fact]
+	public void LastPieceAGapStartGivesNoBoostDirection()
+	{
+		Track.builder.CreateStart();
+		Track.queue.Request(new List<TrackRequest>() { new PrefabTrackRequest() { type = TrackPrefabType.GapStart } });
+		TrackScene.BuildQueued();
+
+		Assert.Equal(TrackPrefabType.GapStart, (Track.manager.lastElement.trackData as TrackElementPrefabData).prefabType);
+		Assert.Equal(0, Track.manager.lastElement.GetTriggerBoostDir(2));
+	}
+
+	[Fact]
+	public void StyleChangeReachesOnlyRocksAndPiecesStillThere()
+	{
+		Track.builder.CreateStart();
+		TrackScene.BuildQueued();
+		Track.environment.CreateObject(EnvironmentObjectType.Rock, new Vector3(100, -50, 100), Quaternion.identity, Vector3.one);
+		EngineStandIn.Frame(0.1f);
+		TrackLoadManager.ClearScene(null);
+		EngineStandIn.Frame(0.1f);
+		EnvironmentObject rock = Track.environment.CreateObject(EnvironmentObjectType.Rock, new Vector3(100, -50, 100), Quaternion.identity, Vector3.one);
+		EngineStandIn.Frame(0.1f);
+
+		Game.styleManager.currentStyle.rockColor = Color.red;
+		Game.styleManager.setStyle = Game.styleManager.currentStyle;
+		EngineStandIn.Frame(0.1f);
+		Assert.Equal(Color.red, rock.GetComponentInChildren<Renderer>().material.color);
+		Delegate handlers = (Delegate)typeof(StyleManager).GetField("OnStyleChange", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game.styleManager);
+		Assert.All(handlers.GetInvocationList(), handler => Assert.True((UnityEngine.Object)handler.Target));
+	}
 }

@@ -9,8 +9,8 @@ public class SphereBoost : uLink.MonoBehaviour {
     public LayerMask raycastLayers;
     public GameObject linePrefab;
     /// <summary>
-    /// One line per vehicle inside the trigger. OnTriggerStay adds entries and OnTriggerExit
-    /// removes them.
+    /// One line per vehicle inside the trigger. OnTriggerStay adds entries; OnTriggerExit, or
+    /// Update once the vehicle is destroyed, removes them.
     /// </summary>
     Dictionary<Vehicle, LineRenderer> lines = new Dictionary<Vehicle, LineRenderer>();
     float boostStrength = 8f;
@@ -23,6 +23,16 @@ public class SphereBoost : uLink.MonoBehaviour {
 
     void Update()
     {
+        // A vehicle destroyed inside the sphere sends no trigger exit, so its line is removed here.
+        foreach (Vehicle gone in new List<Vehicle>(lines.Keys))
+        {
+            if (!gone)
+            {
+                Destroy(lines[gone].gameObject);
+                lines.Remove(gone);
+            }
+        }
+
         foreach (KeyValuePair<Vehicle, LineRenderer> kv in lines)
         {
             Vehicle v = kv.Key;

@@ -239,4 +239,21 @@ public class TrackTests
 		Delegate handlers = (Delegate)typeof(StyleManager).GetField("OnStyleChange", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game.styleManager);
 		Assert.All(handlers.GetInvocationList(), handler => Assert.True((UnityEngine.Object)handler.Target));
 	}
+
+	[Fact]
+	public void BoostSphereDropsTheLineOfACarDestroyedInside()
+	{
+		EnvironmentObject boost = Track.environment.CreateObject(EnvironmentObjectType.Boost, new Vector3(0, 500, 0), Quaternion.identity, Vector3.one);
+		Game.playerManager.SpawnPlayerObject();
+		Vehicle car = Game.playerManager.players[0].SpawnAvatar(VehicleType.Default, new Vector3(0, 500, 20), Quaternion.identity);
+		car.SetStatus(VehicleState.Freeze);
+		EngineStandIn.Frame(0.1f);
+		EngineStandIn.Frame(0.1f);
+		Assert.Equal(1, boost.transform.childCount);
+
+		UnityEngine.Object.Destroy(car.gameObject);
+		string log = Logged(() => { EngineStandIn.Frame(0.1f); EngineStandIn.Frame(0.1f); });
+		Assert.DoesNotContain("Exception", log);
+		Assert.Equal(0, boost.transform.childCount);
+	}
 }

@@ -194,7 +194,7 @@ public class TrackButton : uLink.MonoBehaviour
 		knopfAnfang.transform.parent = knopfMitte.transform;
 		knopfEnde.transform.parent = knopfMitte.transform;
 		
-		SetButtonActive_RPC(true);
+		StartCoroutine(SetButtonActiveDelayed());
 	}
 	
     private void SetArrowDirection(TrackDirection direction)

@@ -256,4 +256,19 @@ public class TrackTests
 		Assert.DoesNotContain("Exception", log);
 		Assert.Equal(0, boost.transform.childCount);
 	}
+
+	[Fact]
+	public void ButtonWaitsWhileButtonCreationIsOff()
+	{
+		Game.gameModeManager.SetGameMode(GameModeType.Free);
+		Track.manager.SetButtonCreationActive(false);
+		Track.builder.CreateStart();
+		Track.queue.RequestGenerated(0, 0, 0, 100, new List<TrackAttachmentType>() { TrackAttachmentType.ButtonCenter });
+		TrackScene.BuildQueued();
+		for (int i = 0; i < 10; i++)
+			EngineStandIn.Frame(0.1f);
+
+		TrackButton button = UnityEngine.Object.FindObjectOfType<TrackButton>();
+		Assert.Equal(Vector3.zero, button.iconTarget.GetChild(0).localScale);
+	}
 }

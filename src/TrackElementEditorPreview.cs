@@ -28,6 +28,7 @@ public class TrackElementEditorPreview : uLink.MonoBehaviour {
 	void OnDisable() {
 		if (!tempContainer)
 			return;
+		isRuntimeGenerated = false;
 		// Each child owns its generated mesh, so the mesh is destroyed with the object to avoid
 		// leaking it.
 		while(tempContainer.childCount > 0) {
@@ -52,7 +53,7 @@ public class TrackElementEditorPreview : uLink.MonoBehaviour {
 			return;
 		}
 
-		// At runtime the mesh is generated only once; isRuntimeGenerated stays set afterwards.
+		// At runtime the mesh is generated once, and again after OnDisable has destroyed it.
 		if (Application.isPlaying && isRuntimeGenerated)
 			return;
 

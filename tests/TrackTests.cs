@@ -271,4 +271,25 @@ public class TrackTests
 		TrackButton button = UnityEngine.Object.FindObjectOfType<TrackButton>();
 		Assert.Equal(Vector3.zero, button.iconTarget.GetChild(0).localScale);
 	}
+
+	[Fact]
+	public void PreviewPieceIsRebuiltWhenEnabledAgain()
+	{
+		GameObject piece = UnityEngine.Object.Instantiate(Track.manager.trackElementPrefab) as GameObject;
+		Transform source = new GameObject("Source").transform;
+		for (int i = 0; i < 3; i++)
+			SceneBuilder.Child<Transform>(source.gameObject, "Section" + i).localPosition = new Vector3(0, 0, i * 10);
+		TrackElementEditorPreview preview = piece.AddComponent<TrackElementEditorPreview>();
+		preview.source = source;
+		EngineStandIn.Frame(0.1f);
+		Transform shapes = piece.transform.Find("TempContainer");
+		Assert.Equal(1, shapes.childCount);
+
+		preview.enabled = false;
+		EngineStandIn.Frame(0.1f);
+		preview.enabled = true;
+		EngineStandIn.Frame(0.1f);
+		Assert.Equal(1, shapes.childCount);
+		Assert.True(shapes.GetChild(0).GetComponent<MeshCollider>().sharedMesh);
+	}
 }

@@ -325,9 +325,10 @@ public class TrackManager : uLink.MonoBehaviour
             isInstantiating = false;
 
             // The element still being set up is not in trackElements, so it is found in the scene
-            // instead. This assumes it is the only TrackElement left after the loop above.
-            TrackElement newElement = FindObjectOfType(typeof(TrackElement)) as TrackElement;
-            DestroyElement(newElement);
+            // instead: the one not yet initialised, as those destroyed above stay until the frame ends.
+            TrackElement newElement = System.Array.Find(FindObjectsOfType(typeof(TrackElement)) as TrackElement[], e => !e.initialized);
+            if (newElement)
+                DestroyElement(newElement);
         }
 
         if (this.OnClear != null)
@@ -479,6 +480,9 @@ public class TrackManager : uLink.MonoBehaviour
             SetButtonCreationActive_RPC(buttonsEnabled);
         else
             GetComponent<uLink.NetworkView>().RPC("SetButtonCreationActive_RPC", uLink.RPCMode.All, buttonsEnabled);
+
+        if (activateAllTriggers)
+            SetAllButtonsActive(true);
     }
 
     [RPC]

@@ -9,21 +9,22 @@ public class TrackEditorSaveDialog : MonoBehaviour {
 
     [Signal]
     void Save() {
-        // The name is stored before validation, so an empty input also clears the editor's current
-        // track name.
-        SceneEditor.trackName = guiInput.inputText;
-        if (string.IsNullOrEmpty(SceneEditor.trackName)) {
+        // The editor's current track name changes only when the track is written under the new
+        // name, so an empty input or a cancelled overwrite keeps it.
+        string trackName = guiInput.inputText;
+        if (string.IsNullOrEmpty(trackName)) {
             return;
         }
         // An existing track is not overwritten here; the confirm dialog performs the write under
-        // the already stored name.
-        if(TrackLoadManager.TrackExists(SceneEditor.trackName)) {
+        // the name handed to it.
+        if(TrackLoadManager.TrackExists(trackName)) {
             Debug.Log ("File Exists!");
-            Display.gui.ShowDialogFromPrefab(confirmDialog);
+            Display.gui.ShowDialogFromPrefab(confirmDialog).GetComponent<TrackEditorConfirmDialog>().trackName = trackName;
             GetComponent<Dialog>().Close();
         }
         else{
             Debug.Log ("Creating map file!");
+            SceneEditor.trackName = trackName;
             TrackLoadManager.WriteToFile(SceneEditor.trackName, TrackLoadManager.GetCurrentSceneData(), null);
             GetComponent<Dialog>().Close();
         }

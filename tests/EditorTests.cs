@@ -208,6 +208,24 @@ public class EditorTests : IDisposable
 	}
 
 	[Fact]
+	public void TheNameChangesOnlyWhenTheTrackIsWrittenUnderIt()
+	{
+		SaveAs("alpha");
+		Keys("Escape\nSpace", 20);
+		SaveAs("beta");
+		// Over the existing alpha, cancelled; then with no name at all.
+		SaveAs("alpha");
+		Keys("DownArrow\nReturn");
+		Menu(3);
+		Keys("Return\nDownArrow\nReturn");
+		Assert.Equal("beta", SceneEditor.trackName);
+
+		Menu(2);
+		Assert.Equal(1, Pieces("alpha"));
+		Assert.Equal(2, Pieces("beta"));
+	}
+
+	[Fact]
 	public void LoadOffersTheSavedTracksAndLoadsThePressedOneAsTheEditorsTrackAndNewClears()
 	{
 		SaveAs("alpha");

@@ -394,7 +394,7 @@ public class GUIState_TrackEditor : GUIState
 		RaycastHit hit;
 		if (Input.GetMouseButtonUp (1) && Physics.Raycast (ray, out hit)) 
 		{
-			Debug.Log(hit.collider.transform.parent.name);
+			Debug.Log(hit.collider.transform.root.name);
 			// Only objects with an EnvironmentObject on the root are deleted; track and other hits
 			// are left alone.
 			if(hit.collider.transform.root.GetComponent<EnvironmentObject>())

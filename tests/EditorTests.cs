@@ -226,6 +226,16 @@ public class EditorTests : IDisposable
 	}
 
 	[Fact]
+	public void RightClickRemovesAnObjectWhoseColliderIsOnItsRoot()
+	{
+		Keys("Tab");
+		Transform camera = Display.cameraManager.mainCamera.camera.transform;
+		EnvironmentObject boost = Track.environment.CreateObject(EnvironmentObjectType.Boost, camera.position + camera.forward * 40, Quaternion.identity, Vector3.one * 0.2f);
+		Keys("hold Mouse1\nrelease Mouse1");
+		Assert.False(boost);
+	}
+
+	[Fact]
 	public void LoadOffersTheSavedTracksAndLoadsThePressedOneAsTheEditorsTrackAndNewClears()
 	{
 		SaveAs("alpha");

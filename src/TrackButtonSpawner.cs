@@ -120,9 +120,9 @@ public class TrackButtonSpawner : uLink.MonoBehaviour {
 		float randomValue = Random.Range(0f, totalProbability);
 		for (int i = 0; i < probababilites.Length; i++)
 		{
-			// Strict bounds: a draw that lands exactly on a boundary or at zero matches no type
-			// and ends in the exception.
-			if (randomValue > currentCounter && randomValue < currentCounter + probababilites[i])
+			// The draw may be zero, a band's boundary or the total: a boundary goes to the band
+			// below it, and a type of zero weight is never drawn.
+			if (probababilites[i] > 0f && randomValue <= currentCounter + probababilites[i])
 			{
 				return types[i];
 			}

@@ -189,6 +189,7 @@ public class TrackGate : uLink.MonoBehaviour
 			curveDir = (int)curveDirFloat;
 		}
 
+		Vehicle prevLeader = leader;
 		if (newLeader != leader)
 		{
 			if (leader && leader.player.isLocal)
@@ -205,7 +206,7 @@ public class TrackGate : uLink.MonoBehaviour
 		if (Display.sound && curveDir != prevCurveDir)
 		{
 			// A higher pitch marks a stronger turn or a leader change; a weaker turn plays lower.
-			if (Mathf.Abs(curveDir) > Mathf.Abs(prevCurveDir) || newLeader != leader)
+			if (Mathf.Abs(curveDir) > Mathf.Abs(prevCurveDir) || newLeader != prevLeader)
 			{
 				gameObject.PlayClip(Display.sound.changeLeadDir, 1.0f, 1.25f);
 			}

@@ -26,9 +26,9 @@ public class TrackLoopGenerator : uLink.MonoBehaviour
 		
 		float trackAngle = -angle / (sections.Length - 1);
 		float trackXOffset = xOffset / (sections.Length - 1);
-		// Arc length of a full circle split into steps: radius 60 and 50 sections give about 7.69
-		// per step.
-		float trackZOffset = (radius * 2 * Mathf.PI) / (sections.Length - 1);
+		// Arc length of the given angle split into steps: radius 60, 360 degrees and 50 sections
+		// give about 7.69 per step.
+		float trackZOffset = (radius * 2 * Mathf.PI * angle / 360.0f) / (sections.Length - 1);
 		
 		for (int i = 0; i < sections.Length; i++)
 		{

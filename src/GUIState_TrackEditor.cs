@@ -172,9 +172,8 @@ public class GUIState_TrackEditor : GUIState
 			if(envObjPreview!=null)
 				Destroy(envObjPreview);
 
-			// Sets half the span, which is 25 with the default 50..100; the setter then clamps it
-			// up to 50, the nearest allowed distance.
-			currentDistance = (rockDistanceMinMax.y - rockDistanceMinMax.x) * 0.5f;
+			// Sets the middle of the allowed distances, 75 with the default 50..100.
+			currentDistance = (rockDistanceMinMax.y + rockDistanceMinMax.x) * 0.5f;
 
 		}
 

@@ -156,17 +156,17 @@ public class EditorTests : IDisposable
 		Keys("Tab\nMouse0");
 		Transform camera = Display.cameraManager.mainCamera.camera.transform;
 		EnvironmentObject near = Assert.Single(Track.environment.objects);
-		Assert.Equal(50, Vector3.Distance(camera.position, near.transform.position), 2);
+		Assert.Equal(75, Vector3.Distance(camera.position, near.transform.position), 2);
 
 		Keys("wheel -20");
-		Assert.Equal(60, Vector3.Distance(camera.position, Array.Find(UnityEngine.Object.FindObjectsOfType<Rock>(), r => r.name == "Preview").transform.position), 2);
+		Assert.Equal(85, Vector3.Distance(camera.position, Array.Find(UnityEngine.Object.FindObjectsOfType<Rock>(), r => r.name == "Preview").transform.position), 2);
 		Keys("Mouse0");
 		Assert.Equal(2, Track.environment.objects.Count);
 
 		Keys("hold Mouse1\nrelease Mouse1");
 		EnvironmentObject far = Assert.Single(Track.environment.objects);
 		Assert.False(near);
-		Assert.Equal(60, Vector3.Distance(camera.position, far.transform.position), 2);
+		Assert.Equal(85, Vector3.Distance(camera.position, far.transform.position), 2);
 	}
 
 	[Fact]

@@ -192,7 +192,8 @@ public class GUIState_Race : GUIState
         {
             foreach (Player p in Game.playerManager.localPlayers)
             {
-                p.vehicle.gameObject.GetComponent<VehicleCamera>().SetMode(VehicleCameraModeType.Orbit);
+                if (p.vehicle && p.vehicle.GetComponent<VehicleCamera>())
+                    p.vehicle.GetComponent<VehicleCamera>().SetMode(VehicleCameraModeType.Orbit);
                 p.playerCamera.Flash();
             }
 

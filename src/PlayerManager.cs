@@ -290,9 +290,9 @@ public class PlayerManager : uLink.MonoBehaviour
 		foreach(Player player in rest)
             ranking.Add(player);
 
-		// The list is built ascending with vehicleless players at the end, so reversing it puts
-		// the highest score first and the vehicleless players first in the list.
-		ranking.Reverse();
+		// Only the alive players, sorted ascending, are reversed, so the highest score comes first
+		// and the vehicleless players stay at the end.
+		ranking.Reverse(0, ranking.Count - rest.Count);
 
 		return ranking;
 	}

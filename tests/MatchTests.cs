@@ -91,11 +91,17 @@ public class MatchTests : IDisposable
 		Assert.IsType<GameStateServerRace>(Game.stateManager.fsm.currentState);
 
 		player.info.SetScore(49);
+		// A second local player whose car is gone neither stops the end's camera and sound nor ranks first.
+		Game.playerManager.SpawnPlayerObject();
+		EngineStandIn.Frame(0.1f);
+		Game.playerManager.players[1].DestroyAvatar();
 		PassGate(player.vehicle);
 		Assert.Equal(50, player.info.score);
 		Assert.IsType<GameStateServerEndGame>(Game.stateManager.fsm.currentState);
 		Assert.Contains("SPIELENDE", log.ToString());
 		Assert.Equal("You win!", Message());
+		Assert.Null(Game.playerManager.players[1].vehicle);
+		Assert.DoesNotContain("Exception", log.ToString());
 
 		EngineStandIn.Frame(9f);
 		Assert.IsType<GameStateServerEndGame>(Game.stateManager.fsm.currentState);

@@ -56,22 +56,18 @@ public class GUIInput : MonoBehaviour
 
             string addString = c.ToString();
 
-            // When the filter flag is off nothing is appended, not even letters, but the display
-            // is still refreshed.
-            if (onlyAllowLetterAndNumbers)
+            // Other characters than letters and numbers are appended only when the filter flag is off.
+            if (char.IsLetter(c) || char.IsNumber(c))
             {
-                if (char.IsLetter(c) || char.IsNumber(c))
-                {
-                    inputText += addString;
-                }
-                else if (c == 8) // Backspace
-                {
-                    inputText = RemoveLastChar(inputText);
-                }
-                else if (c != 10 && c != 13) // filters out "Enter" and "Line Feed" chars
-                {
-                    inputText += addString;
-                }
+                inputText += addString;
+            }
+            else if (c == 8) // Backspace
+            {
+                inputText = RemoveLastChar(inputText);
+            }
+            else if (!onlyAllowLetterAndNumbers && c != 10 && c != 13) // filters out "Enter" and "Line Feed" chars
+            {
+                inputText += addString;
             }
 
             updateText = true;

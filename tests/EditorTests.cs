@@ -194,13 +194,13 @@ public class EditorTests : IDisposable
 	}
 
 	[Fact]
-	public void QuickSaveWithNoNameAsksForOneAndANameTakesFifteenCharacters()
+	public void QuickSaveWithNoNameAsksForOneAndANameTakesFifteenLettersAndDigits()
 	{
 		Menu(2);
 		Assert.NotNull(Dialog<TrackEditorSaveDialog>());
 		Assert.Empty(Directory.GetFiles(EngineStandIn.persistentDataPath, "*.track"));
 
-		Keys("type abcdefghijklmnopq\nBackspace\nReturn");
+		Keys("type ab c.d/efghijklmnopq\nBackspace\nReturn");
 		Assert.Equal("abcdefghijklmn", SceneEditor.trackName);
 		Keys("Escape\nSpace", 20);
 		Menu(2);

@@ -91,9 +91,13 @@ public class TextParser : MonoBehaviour {
         {
             iterations++;
             int lt = text.IndexOf ("&lt;");
-            int gt = text.IndexOf ("&gt;");
+            int gt = text.IndexOf ("&gt;", lt);
             
-            // Removes from "&lt;" through "&gt;" inclusive, the 4 being the length of "&gt;".
+            // A "&lt;" with no "&gt;" after it is no tag and is kept, as is the rest of the text.
+            if (gt == -1)
+                break;
+            
+            // Removes from "&lt;" through the first "&gt;" after it inclusive, the 4 being the length of "&gt;".
             text = text.Remove (lt, gt-lt+4);
             
             // Caps the loop at 100000 removals and throws beyond that.

@@ -27,6 +27,13 @@ public class ConfigTests
 	}
 
 	[Fact]
+	public void RemoveTagsTakesEachTagFromItsLessThanToTheNextGreaterThanAndKeepsAnOpenOne()
+	{
+		Assert.Equal("a &gt; b c", TextParser.RemoveTags("a &gt; b&lt;i&gt; c"));
+		Assert.Equal("x y &lt;z", TextParser.RemoveTags("x&lt;b&gt; y &lt;z"));
+	}
+
+	[Fact]
 	public void StartupOptionsSplitConfigArgumentIntoParserLines()
 	{
 		System.Type t = typeof(StartupOptions);

@@ -33,14 +33,15 @@ public class GUIHelpers
             {
                 float dist = Vector3.Distance(item.transform.position, otherItem.transform.position);
                 // The nearest item by full 2D distance on the right side wins, so a near item
-                // slightly right but far up or down can beat one straight to the right.
-                if (otherItem.transform.position.x > item.transform.position.x && dist < nextDist)
+                // slightly right but far up or down can beat one straight to the right; items in
+                // the same column are no candidates.
+                if (otherItem.transform.position.x - item.transform.position.x > connectMinDistance && dist < nextDist)
                 {
                     nextDist = dist;
                     next = otherItem;
                 }
 
-                if (otherItem.transform.position.x < item.transform.position.x && dist < prevDist)
+                if (item.transform.position.x - otherItem.transform.position.x > connectMinDistance && dist < prevDist)
                 {
                     prevDist = dist;
                     prev = otherItem;
@@ -75,13 +76,13 @@ public class GUIHelpers
             foreach (var otherItem in items)
             {
                 float dist = Vector3.Distance(item.transform.position, otherItem.transform.position);
-                if (otherItem.transform.position.y > item.transform.position.y && dist < nextDist)
+                if (otherItem.transform.position.y - item.transform.position.y > connectMinDistance && dist < nextDist)
                 {
                     nextDist = dist;
                     next = otherItem;
                 }
 
-                if (otherItem.transform.position.y < item.transform.position.y && dist < prevDist)
+                if (item.transform.position.y - otherItem.transform.position.y > connectMinDistance && dist < prevDist)
                 {
                     prevDist = dist;
                     prev = otherItem;

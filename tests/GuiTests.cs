@@ -32,4 +32,22 @@ public class GuiTests
 
 		Assert.Equal(new[] { "join Join_Snake", "back" }, calls);
 	}
+
+	// Items a hair apart on the other axis, in the same column or row, are passed over for the
+	// nearest one in the next column or row.
+	[Fact]
+	public void ClosestLinksSkipItemsInTheSameColumnOrRow()
+	{
+		GameObject screen = new GameObject("Screen", typeof(Screen));
+		GUIItem[] items = new GUIItem[3];
+		for (int i = 0; i < 3; i++)
+			items[i] = SceneBuilder.Item(screen, "Item" + i, screen, "OnButtonPressed_Back");
+		items[1].transform.position = new Vector3(0.05f, 0.05f, 0);
+		items[2].transform.position = new Vector3(1, 1, 0);
+
+		GUIHelpers.ConnectClosestHorizontal(items);
+		GUIHelpers.ConnectClosestVertical(items);
+		Assert.Same(items[2], items[0].nextItemRight);
+		Assert.Same(items[2], items[0].nextItemUp);
+	}
 }

@@ -95,9 +95,10 @@ public class NetworkManager : uLink.MonoBehaviour
 		string[] splitAddress = ipAndPort.Split(':');
 		string ip = splitAddress[0];
 		int port = GameConfig.defaultServerPortStart;
+		int parsedPort;
 		
-		if (splitAddress.Length > 1)
-			int.TryParse(splitAddress[1], out port);
+		if (splitAddress.Length > 1 && int.TryParse(splitAddress[1], out parsedPort))
+			port = parsedPort;
 		
 		Connect(ip, port);
 	}
@@ -284,7 +285,7 @@ public class NetworkManager : uLink.MonoBehaviour
 			adminClientOnServer = null;
 		}
 		
-		if (allowClientAdmins && !serverIsAdmin && uLink.Network.connections.Length > 0)
+		if (allowClientAdmins && !serverIsAdmin && adminClientOnServer == null && uLink.Network.connections.Length > 0)
 		{
 			SetAdmin(uLink.Network.connections[0]);
 		}

@@ -212,9 +212,19 @@ public class NetworkTests : IDisposable
 
 	// A dedicated server: the first client comes through the lobby's matchmaking and gets the admin
 	// rights; the second types the address, and its arrival restarts the match; only the admin's
-	// choice of mode counts.
+	// choice of mode counts, and the admin keeps the rights when the other leaves.
 	[Fact]
 	public void DedicatedServersFirstClientIsAdminTheSecondRestartsTheMatchAndOnlyTheAdminPicksTheMode()
+	{
+		StringWriter log = new StringWriter();
+		TextWriter stdout = System.Console.Out;
+		System.Console.SetOut(log);
+		try { FirstClientIsAdmin(); }
+		finally { System.Console.SetOut(stdout); }
+		Assert.Single(log.ToString().Split('\n'), line => line.Contains("Server set admin"));
+	}
+
+	void FirstClientIsAdmin()
 	{
 		Peer server = new Peer(dedicated);
 		RunUntil(() => (string)server.Call("State") == "GameStateServerWaitingForPlayers WaitingForPlayers", server);
@@ -238,6 +248,12 @@ public class NetworkTests : IDisposable
 
 		admin.Call("Keys", "DownArrow\nReturn");
 		RunUntil(() => ((string)server.Call("State")).StartsWith("GameStateServerPrepareForGame PingPong") && ((string)other.Call("State")).EndsWith(" PingPong"), server, admin, other);
+
+		other.Call("Quit");
+		RunUntil(() => ((string)server.Call("Players")).StartsWith("1 players"), server, admin);
+		for (int i = 0; i < 5; i++)
+			foreach (Peer peer in new[] { server, admin }) peer.Call("Frame");
+		Assert.True((bool)admin.Call("IsAdmin"));
 	}
 
 	// Who comes to a dedicated server's warm-up after the others have left drives at once.

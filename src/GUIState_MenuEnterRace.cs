@@ -14,6 +14,8 @@ public class GUIState_MenuEnterRace : GUIState
 	public override void OnEnterState(ObjectFSMState previousState)
 	{
 		base.OnEnterState(previousState);
+		// A mode asked for by an earlier online join is not sent to the next server.
+		setGameModeAfterConnect = GameModeType.None;
 		
 		// Network handlers live only while this screen is active, so connect results arriving
 		// after leaving it are ignored.

@@ -101,6 +101,10 @@ public class NetworkTests : IDisposable
 		public static void Build(string[] args)
 		{
 			SceneTests.CommandLine(args.Length > 0 ? args : new[] { "-config", "SERVER_LISTENPORT_START 0;SERVER_LISTENPORT_END 0" });
+			// An online game server, as uZone starts it with -uzoneport.
+			int uzone = Array.IndexOf(args, "-uzoneport");
+			if (uzone >= 0)
+				typeof(uZone.Instance).GetProperty("port").GetSetMethod(true).Invoke(null, new object[] { int.Parse(args[uzone + 1]) });
 			EngineStandIn.persistentDataPath = Path.Combine(Path.GetTempPath(), "network-tests");
 			SceneBuilder.Build();
 		}
@@ -254,6 +258,43 @@ public class NetworkTests : IDisposable
 		for (int i = 0; i < 5; i++)
 			foreach (Peer peer in new[] { server, admin }) peer.Call("Frame");
 		Assert.True((bool)admin.Call("IsAdmin"));
+	}
+
+	static int FreePort()
+	{
+		TcpListener nobody = new TcpListener(IPAddress.Loopback, 0);
+		nobody.Start();
+		int port = ((IPEndPoint)nobody.LocalEndpoint).Port;
+		nobody.Stop();
+		return port;
+	}
+
+	// Play > Online > Snake, whose server does not answer, Cancel; then LAN > Join by address to
+	// an online game server (a uZone instance): the mode of the earlier online join is not asked for.
+	[Fact]
+	public void DirectJoinAfterAnOnlineJoinAsksTheServerForNoMode()
+	{
+		StringWriter log = new StringWriter();
+		TextWriter stdout = System.Console.Out;
+		System.Console.SetOut(log);
+		try
+		{
+			int port = FreePort();
+			Peer instance = new Peer("-batchmode", "-uzoneport", port.ToString(), "-config", "INSTANCE_TIMEOUT 600");
+			RunUntil(() => (string)instance.Call("State") == "GameStateServerWaitingForPlayers WaitingForPlayers", instance);
+			Peer client = new Peer("-config", "MASTER_STATIC_ADDRESS 127.0.0.1:" + FreePort());
+			client.Call("Keys", "wait 0.5\nReturn\nDownArrow\nReturn\nReturn");
+			client.Call("Frame");
+			RunUntil(() => ((string)client.Call("Gui")).StartsWith("GUIState_MenuEnterRace TwoOptionsDialog"), instance, client);
+			client.Call("Keys", "DownArrow\nReturn");
+			RunUntil(() => (string)client.Call("Gui") == "GUIState_MenuPlay", instance, client);
+			client.Call("Keys", "DownArrow\nReturn\nDownArrow\nReturn\ntype 127.0.0.1:" + port + "\nReturn");
+			RunUntil(() => (string)client.Call("Car") == "Car", instance, client);
+			for (int i = 0; i < 10; i++)
+				foreach (Peer peer in new[] { instance, client }) peer.Call("Frame");
+		}
+		finally { System.Console.SetOut(stdout); }
+		Assert.DoesNotContain("Set initial game mode", log.ToString());
 	}
 
 	// Who comes to a dedicated server's warm-up after the others have left drives at once.

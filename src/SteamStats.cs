@@ -21,6 +21,19 @@ public class SteamStats : MonoBehaviour
         steamStats.RequestCurrentStats();
     }
 
+    void OnDestroy()
+    {
+        if (Steamworks.Initialized == false)
+        {
+            return;
+        }
+
+        var steamStats = Steamworks.SteamInterface.Stats;
+        steamStats.UserAchievementStored -= OnAchievementStored;
+        steamStats.UserStatsReceived -= UserStatsReceived;
+        steamStats.UserStatsStored -= UserStatsStored;
+    }
+
     private void UserStatsReceived(UserStatsReceived value)
     {
         // Callbacks may concern other app IDs. Both sides are compared as strings so only this

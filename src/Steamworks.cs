@@ -97,8 +97,12 @@ public class Steamworks : MonoBehaviour
         }
 #endif
 
-        stats = GetComponentInChildren<SteamStats>();
-        friends = GetComponentInChildren<SteamFriends>();
+        // A duplicate that destroys itself leaves the persisting instance's stats and friends.
+        if (activeInstance == null || activeInstance == this)
+        {
+            stats = GetComponentInChildren<SteamStats>();
+            friends = GetComponentInChildren<SteamFriends>();
+        }
     }
 
     void OverlayToggle(CallbackStructures.GameOverlayActivated value)
@@ -123,10 +127,11 @@ public class Steamworks : MonoBehaviour
         if (SteamInterface != null) { SteamInterface.Update(); }
 
         //force shutdown in editor
-        if (Application.isEditor && Input.GetKey(KeyCode.S) && Input.GetKey(KeyCode.P))
+        if (Application.isEditor && SteamInterface != null && Input.GetKey(KeyCode.S) && Input.GetKey(KeyCode.P))
         {
 #if !UNITY_WEBPLAYER && !UNITY_WII
             SteamInterface.Shutdown();
+            SteamInterface = null;
 #endif
         }
     }

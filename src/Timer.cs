@@ -132,9 +132,8 @@ public class Timer : uLink.MonoBehaviour
         if(isRunning)
             travelTime = (float)(uLink.Network.time - info.timestamp);
 
-        // Uses this instance's direction, from its old start and end, before the new state is
-        // applied.
-        currentTime += direction * travelTime;
+        // The direction of the new start and end, not of this instance's old ones.
+        currentTime += (endTime >= startTime ? 1 : -1) * travelTime;
 
         SetState(startTime, endTime, currentTime, isRunning);
     }

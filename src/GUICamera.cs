@@ -66,13 +66,12 @@ public class GUICamera : MonoBehaviour {
     }
 
     /// <summary>
-    /// Inverse of ViewportPointToGUI only when orthographicSize is 1; the divisions by
-    /// orthographicSize are applied after the offset, so other sizes do not round-trip.
+    /// Inverse of ViewportPointToGUI: the divisions by orthographicSize come before the offset.
     /// </summary>
     public static Vector3 GUIToViewportPoint(Vector3 pos)
     {
-        pos.x = (screenRatio + pos.x) / screenRatio / 2 / instance.camera.orthographicSize;
-        pos.y = (1f - pos.y) / 2 / instance.camera.orthographicSize;
+        pos.x = (screenRatio + pos.x / instance.camera.orthographicSize) / screenRatio / 2;
+        pos.y = (1f - pos.y / instance.camera.orthographicSize) / 2;
         return pos;
     }
 

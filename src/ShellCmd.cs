@@ -47,15 +47,16 @@ public class ShellCmd
         StreamReader result = null;
 
         process = System.Diagnostics.Process.Start(procStartInfo);
-        // Waits for exit before reading the streams, so a process that fills a pipe buffer can
-        // block here and never return.
-        process.WaitForExit();
+        // Both streams are read while the process runs, the error one alongside, so a process
+        // that fills either pipe buffer is never left blocked on it.
+        error = process.StandardError;
+        System.Threading.Tasks.Task<string> errorText = error.ReadToEndAsync();
 
         result = process.StandardOutput;
         StandardOutput = result.ReadToEnd();
 
-        error = process.StandardError;
-        StandardError = error.ReadToEnd();
+        StandardError = errorText.Result;
+        process.WaitForExit();
 
         int exitCode = process.ExitCode;
 

@@ -1,3 +1,6 @@
+using System;
+using System.Reflection;
+using System.Threading.Tasks;
 using Xunit;
 
 public class StringUtilsTests
@@ -17,5 +20,19 @@ public class StringUtilsTests
 		Assert.Equal("+0:00.00", StringUtils.GetTimeDiffString(0f));
 		Assert.Equal("-75.00", StringUtils.GetTimeDiffStringShort(-75f));
 		Assert.Equal("+2:05.25", StringUtils.GetTimeDiffStringShort(125.25f));
+	}
+
+	[Fact]
+	public void ShellCommandReturnsOutputAndErrorLargerThanAPipeHolds()
+	{
+		ShellCmd shell = new ShellCmd();
+		MethodInfo execute = typeof(ShellCmd).GetMethod("Execute", BindingFlags.NonPublic | BindingFlags.Instance);
+		Task<object> run = Task.Run(() => execute.Invoke(shell, new object[] { "sh", "-c \"seq 30000 >&2; seq 30000\"" }));
+		Assert.True(run.Wait(TimeSpan.FromMinutes(1)));
+
+		Assert.Equal(0, run.Result);
+		Func<string, object> read = name => typeof(ShellCmd).GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shell);
+		Assert.EndsWith("\n30000\n", (string)read("StandardOutput"));
+		Assert.EndsWith("\n30000\n", (string)read("StandardError"));
 	}
 }

@@ -102,8 +102,12 @@ public class Screenshot : MonoBehaviour {
         // Height follows the main camera's aspect, e.g. width 4096 at 16:9 gives 2304.
         shotHeight = Mathf.FloorToInt(shotWidth / Camera.main.aspect);
 
-        // The textures are made once and then reused, so a later change of width or aspect is not
-        // reflected in their size.
+        // The textures are reused while their size fits; a change of width or aspect makes new ones.
+        if (cameraTexture && (cameraTexture.width != shotWidth || cameraTexture.height != shotHeight)) {
+            Destroy(cameraTexture);
+            Destroy(shotTexture);
+            cameraTexture = null;
+        }
         if (!cameraTexture)
             CreateRenderTexture();
 

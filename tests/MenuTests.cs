@@ -208,4 +208,58 @@ public class MenuTests : IDisposable
 			Directory.SetCurrentDirectory(workFolder);
 		}
 	}
+
+	[Fact]
+	public void ScreenshotAfterTheResolutionTurnsNarrowerTakesTheNewShape()
+	{
+		string workFolder = Directory.GetCurrentDirectory();
+		Directory.SetCurrentDirectory(userFolder);
+		try
+		{
+			UnityEngine.Object.FindObjectOfType<Screenshot>().shotWidth = 64;
+			string folder = Path.Combine(userFolder, "Screenshots", DateTime.Now.ToString("yyyy-MM-dd"));
+			string[] shots = { Path.Combine(folder, "Screenshot_0001.jpg"), Path.Combine(folder, "Screenshot_0002.jpg") };
+			Action step = () =>
+			{
+				System.Threading.Thread.Sleep(20);
+				SceneTests.Frames(1);
+			};
+			Keys("F12");
+			RealTime.StepUntil(() => Sizes(new[] { shots[0] }) != null, step);
+			// Settings: resolution one to the left, 800 x 600, then Ok.
+			Keys("DownArrow", "Return", "LeftArrow", "DownArrow", "DownArrow", "DownArrow", "DownArrow", "DownArrow", "Return", "F12");
+
+			int[] sizes = null;
+			RealTime.StepUntil(() => (sizes = Sizes(shots)) != null, step);
+			Assert.Equal(new[] { 64, 36, 64, 48 }, sizes);
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(workFolder);
+		}
+	}
+
+	/// <summary>
+	/// Width and height of each picture, or null while one is not yet written and closed.
+	/// </summary>
+	static int[] Sizes(string[] pictures)
+	{
+		int[] sizes = new int[pictures.Length * 2];
+		for (int i = 0; i < pictures.Length; i++)
+		{
+			try
+			{
+				if (!File.Exists(pictures[i]) || new FileInfo(pictures[i]).Length == 0)
+					return null;
+				BitMiracle.LibJpeg.JpegImage picture = new BitMiracle.LibJpeg.JpegImage(new MemoryStream(File.ReadAllBytes(pictures[i])));
+				sizes[i * 2] = picture.Width;
+				sizes[i * 2 + 1] = picture.Height;
+			}
+			catch (IOException)
+			{
+				return null;
+			}
+		}
+		return sizes;
+	}
 }

@@ -24,6 +24,12 @@ public class MusicFlowController : uLink.MonoBehaviour
 
 	void Beat(float delay)
 	{
+		// A state with no transition to take ends the song: no state is left to count beats for.
+		if (!definition)
+		{
+			return;
+		}
+		
 		// startBeats is reset to -1 by SetDefinition, so the first beat of each new state marks
 		// its start.
 		if (startBeats == -1)
@@ -32,8 +38,9 @@ public class MusicFlowController : uLink.MonoBehaviour
 		}
 		
 		// Example: numBars 1, beatsPerBar 4, numBeats 0 gives 3. The next state is chosen on the
-		// state's fourth beat and its clip queues for the following beat.
-		if (Music.sequencer.beatCounter - startBeats >= definition.numBars * Music.sequencer.beatsPerBar + definition.numBeats - 1)
+		// state's fourth beat alone, even when a slow frame fires several beats at once, and its
+		// clip queues for the following beat.
+		if (Music.sequencer.beatCounter - startBeats == definition.numBars * Music.sequencer.beatsPerBar + definition.numBeats - 1)
 		{
 			MusicSongStateDefinition nextDef = definition.defaultTransition;
 			

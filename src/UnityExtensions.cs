@@ -116,9 +116,9 @@ public static class UnityExtensions {
         audioObj.audio.playOnAwake = false;
         audioObj.audio.Play();
         // Looping sources are never destroyed here; the caller owns the returned source and must
-        // remove it.
+        // remove it. The pitch sets the playing speed, so a pitch of 0.5 plays twice the clip's length.
         if(!loop)
-            audioObj.AddComponent<DestroyTimed>().time = clip.length;
+            audioObj.AddComponent<DestroyTimed>().time = clip.length / pitch;
         // Kept across scene loads so a sound started just before a load can finish.
         UnityEngine.Object.DontDestroyOnLoad(audioObj);
         return audioObj.audio;

@@ -78,4 +78,30 @@ public class MusicTests : IDisposable
 		Assert.True(Music.mute);
 		Assert.All(Music.trackManager.GetComponentsInChildren<MusicTrack>(), track => Assert.Equal(0f, track.audio.volume));
 	}
+
+	[Fact]
+	public void SongWhoseStateHasNoTransitionLeftEndsAndTheSequencerBeatsOn()
+	{
+		MusicSongStateDefinition last = State("last");
+		last.defaultTransition = null;
+		MusicSong song = new GameObject("Song").AddComponent<MusicSong>();
+		song.entryPoint = last;
+
+		Music.player.Play(song);
+		SceneTests.Frames(60);
+		int ticks = Music.sequencer.tickCounter;
+		SceneTests.Frames(10);
+		Assert.True(Music.sequencer.tickCounter > ticks);
+	}
+
+	[Fact]
+	public void SoundPlayedSlowedDownLastsUntilItsSlowerEnd()
+	{
+		AudioClip clip = AudioClip.Create("slow", 44100, 1, 44100, false, false);
+		AudioSource source = Display.sound.gameObject.PlayClip(clip, 1, 0.5f);
+		SceneTests.Frames(15);
+		Assert.True(source);
+		SceneTests.Frames(10);
+		Assert.False(source);
+	}
 }

@@ -337,7 +337,9 @@ public class GameCamera : uLink.MonoBehaviour {
         // 60 fps.
         camera.transform.localPosition *= Mathf.Exp(-Time.deltaTime * 3);
 
-        localCameraVelocity = (camera.transform.localPosition - previous) / Time.deltaTime;
+        // A frame of no time (time scale 0) keeps the last velocity instead of dividing by zero.
+        if (Time.deltaTime > 0f)
+          localCameraVelocity = (camera.transform.localPosition - previous) / Time.deltaTime;
 
       }
 

@@ -33,6 +33,7 @@ public class MiniMapIcon : uLink.MonoBehaviour {
 	public IconRotation rotationType;
 
 	private Material material;
+	private Material ownMaterial;
 	private Material directionMaterial;
 	private Mesh quad;
 	private Mesh directionQuad;
@@ -43,7 +44,7 @@ public class MiniMapIcon : uLink.MonoBehaviour {
 
 	/// <summary>
 	/// Waits for the minimap to exist because both materials are copied from its icon material;
-	/// until then Update returns early.
+	/// until they are made Update returns early.
 	/// </summary>
 	IEnumerator Start() {
 		// Headless runs never render, so the component removes itself.
@@ -58,6 +59,9 @@ public class MiniMapIcon : uLink.MonoBehaviour {
 		
 		material = new Material(Display.minimap.miniMapIcon);
 		material.SetTexture("_MainTex", icon);
+		// Draws are queued and use a material as it is at render time, so the alternate icon
+		// needs its own.
+		ownMaterial = new Material(Display.minimap.miniMapIcon);
 
 		directionMaterial = new Material(Display.minimap.miniMapIcon);
 		directionMaterial.SetTexture("_MainTex", directionIcon);
@@ -104,18 +108,22 @@ public class MiniMapIcon : uLink.MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The meshes are created at runtime and are not freed with the component, so they are
-	/// destroyed here.
+	/// The meshes and materials are created at runtime and are not freed with the component, so
+	/// they are destroyed here.
 	/// </summary>
 	void OnDestroy() {
 		Destroy(quad);
 		Destroy(directionQuad);
+		Destroy(material);
+		Destroy(ownMaterial);
+		Destroy(directionMaterial);
 	}
 
 	void Update () {
 		iconScale = Vector3.one * scale;
 		
-		if(!Display.minimap) {
+		// The minimap can appear before Start's wait resumes and makes the materials.
+		if(!Display.minimap || !material) {
 			return;
 		}
 
@@ -181,19 +189,22 @@ public class MiniMapIcon : uLink.MonoBehaviour {
 			}
 			
 			// The viewing player's own vehicle gets the alternate texture when one is set.
+			Material drawMaterial = material;
 			if(GetComponent<Vehicle>() && GetComponent<Vehicle>().player == maps.player) {
 				if(icon2) {
-					material.SetTexture("_MainTex", icon2);
+					ownMaterial.SetTexture("_MainTex", icon2);
+					drawMaterial = ownMaterial;
 				}
 			} else {
 				material.SetTexture("_MainTex", icon);
 			}
 			
-			Graphics.DrawMesh(quad, Matrix4x4.TRS(iconPosition, iconRotation, iconScale), material, LayerMask.NameToLayer("Minimap"), maps.camera);
+			Graphics.DrawMesh(quad, Matrix4x4.TRS(iconPosition, iconRotation, iconScale), drawMaterial, LayerMask.NameToLayer("Minimap"), maps.camera);
 		}
 		
 		// Color is set after drawing, so a change shows from the next frame.
 		material.SetColor("_Color",color);
+		ownMaterial.SetColor("_Color",color);
 		directionMaterial.SetColor("_TintColor",color);
 	}
 }

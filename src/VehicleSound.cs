@@ -102,9 +102,9 @@ public class VehicleSound : uLink.MonoBehaviour
         float windVol = 0;
         // Wind plays only on the local player's car, while airborne in the Bird state. Volume is
         // full from a speed of 50 upward.
-        if (vehicle.player.isLocal && vehicle.GetComponent<VehicleWheelController>() && !vehicle.GetComponent<VehicleWheelController>().grounded && vehicle.currentState == VehicleState.Bird)
+        if (vehicle.player && vehicle.player.isLocal && vehicle.GetComponent<VehicleWheelController>() && !vehicle.GetComponent<VehicleWheelController>().grounded && vehicle.currentState == VehicleState.Bird)
         {
-            windVol = Mathf.Lerp(0, windStartVol, Mathf.Clamp01(Game.playerManager.localPlayers[0].vehicle.GetComponent<VehiclePhysics>().speed * 0.02f));
+            windVol = Mathf.Lerp(0, windStartVol, Mathf.Clamp01(physics.speed * 0.02f));
         }
         windSound.volume = Mathf.Lerp(windSound.volume, windVol, Time.deltaTime * 0.6f);
 
@@ -126,7 +126,7 @@ public class VehicleSound : uLink.MonoBehaviour
 
         float vol = collision.relativeVelocity.magnitude * 0.004f;
         List<AudioClip> possibleClips = new List<AudioClip>(collisionSounds);
-        if (lastUsedCollisionClip != null)
+        if (lastUsedCollisionClip != null && possibleClips.Count > 1)
         {
             possibleClips.Remove(lastUsedCollisionClip);
         }
@@ -177,12 +177,11 @@ public class VehicleSound : uLink.MonoBehaviour
     void WheelCollisionEnter(VehicleWheel wheel, Collision collision)
     {
         List<AudioClip> possibleClips = new List<AudioClip>(wheelCollisionSounds);
-        if (lastUsedWheelCollisionClip != null)
+        if (lastUsedWheelCollisionClip != null && possibleClips.Count > 1)
         {
             possibleClips.Remove(lastUsedWheelCollisionClip);
         }
-        // This throws when the list is empty. With a single clip that was just used, the pool also
-        // becomes empty.
+        // This throws when the list is empty. A single clip is kept in the pool and plays again.
         AudioClip clip = possibleClips[Random.Range(0, possibleClips.Count)];
 
         Vector3 pos = collision.contacts[0].point;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -130,5 +131,74 @@ public class VehicleTests
 
 		Frames(1);
 		Assert.Equal(VehicleState.Car, vehicle.currentState);
+	}
+
+	/// <summary>
+	/// A hit of one of the vehicle's colliders against another, sent as the physics engine sends it.
+	/// </summary>
+	static void Hit(Component target, Collider own, Collider with)
+	{
+		ContactPoint contact = new ContactPoint { point = own.transform.position, thisCollider = own, otherCollider = with };
+		Collision collision = new Collision { contacts = new[] { contact }, relativeVelocity = new Vector3(0, 0, 30) };
+		target.SendMessage("OnCollisionEnter", collision);
+	}
+
+	[Fact]
+	public void EachStrongImpactPlaysASoundAlsoWhenTheVehicleHasASingleClipForIt()
+	{
+		VehicleSound sound = vehicle.GetComponent<VehicleSound>();
+		AudioClip crash = AudioClip.Create("crash", 44100, 1, 44100, false, false);
+		AudioClip bump = AudioClip.Create("bump", 44100, 1, 44100, false, false);
+		sound.collisionSounds = new[] { crash };
+		sound.wheelCollisionSounds = new List<AudioClip>() { bump };
+		VehicleWheel wheel = vehicle.GetComponentInChildren<VehicleWheel>();
+
+		foreach (string wall in new[] { "Wall", "Rock" })
+		{
+			Collider with = new GameObject(wall).AddComponent<BoxCollider>();
+			Hit(vehicle, vehicle.GetComponentInChildren<BoxCollider>(), with);
+			Hit(wheel, wheel.collider, with);
+		}
+
+		AudioSource[] playing = vehicle.GetComponentsInChildren<AudioSource>();
+		Assert.Equal(2, System.Array.FindAll(playing, source => source.clip == crash).Length);
+		Assert.Equal(2, System.Array.FindAll(playing, source => source.clip == bump).Length);
+	}
+
+	[Fact]
+	public void CameraSwitchedToItsSpringDuringAPauseKeepsItsPlace()
+	{
+		Display.cameraManager.ShowMainCamera(false);
+		GameCamera camera = vehicle.player.playerCamera;
+		Frames(0.1f);
+		// Paused at time scale 0: a frame of no time.
+		EngineStandIn.Frame(0f);
+		camera.settings.useSpring = true;
+		EngineStandIn.Frame(0f);
+		Frames(0.5f);
+		Vector3 offset = camera.camera.transform.localPosition;
+		Assert.False(float.IsNaN(offset.x + offset.y + offset.z));
+	}
+
+	[Fact]
+	public void MinimapIconThatWaitedForTheMinimapDrawsOnceItIsThere()
+	{
+		Minimap minimap = Display.minimap;
+		Display.minimap = null;
+		new GameObject("Icon").AddComponent<MiniMapIcon>();
+		Frames(0.1f);
+		Display.minimap = minimap;
+		TextWriter output = System.Console.Out;
+		StringWriter log = new StringWriter();
+		System.Console.SetOut(log);
+		try
+		{
+			Frames(0.1f);
+		}
+		finally
+		{
+			System.Console.SetOut(output);
+		}
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 }

@@ -28,6 +28,12 @@ public class Minimap : uLink.MonoBehaviour
 			Track.manager.OnElementCreate -= OnTrackCreate;
 			Track.manager.OnElementDestroy -= OnTrackDestroy;
 		}
+		
+		// The meshes and materials are made at runtime and are not freed with the component.
+		foreach (Mesh mesh in meshes.Values)
+			Destroy(mesh);
+		foreach (Material material in tempMaterials.Values)
+			Destroy(material);
 	}
 	
 	void Update()
@@ -52,7 +58,8 @@ public class Minimap : uLink.MonoBehaviour
 			fadeBottom = Mathf.Min(player.vehicle.transform.position.y, fadeBottom);
 		}
 		
-		if (Game.playerManager.localPlayers.Count == 0)
+		// No local player with a vehicle: the fade is centred on 0.
+		if (fadeTop < fadeBottom)
 		{
 			fadeTop = 0;
 			fadeBottom = 0;

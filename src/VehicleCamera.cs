@@ -67,7 +67,7 @@ public class VehicleCamera : uLink.MonoBehaviour {
     }
 
     void HitShake(Collision collision, float outputMultiplier, float minForce, float maxForce) {
-        if(!vehicle.player.playerCamera)
+        if(!vehicle.player || !vehicle.player.playerCamera)
             return;
 
         // InverseLerp maps speeds from minForce to maxForce onto 0..1; a 7.5 hit against range
@@ -213,9 +213,8 @@ public class VehicleCamera : uLink.MonoBehaviour {
             }
             break;
         case VehicleState.Bird:
-            // The length of trackVelocity is checked but the direction comes from
-            // smoothTrackVelocity.
-            if(physics.trackVelocity.magnitude > 0.01f)
+            // The direction comes from smoothTrackVelocity, so its own length is checked.
+            if(physics.smoothTrackVelocity.magnitude > 0.01f)
                 return Quaternion.LookRotation(physics.smoothTrackVelocity, smoothUpVector);
             break;
         }

@@ -16,8 +16,10 @@ public class TrackEndLines : uLink.MonoBehaviour {
 	Color endColor = new Color(0f, 0f, 0f, 0.4f);
 	
 	void Start() {
-		// Lines are not drawn in batch mode, so the component removes itself.
+		// Lines are not drawn in batch mode, so the component turns off, as it goes only at the
+		// frame's end, and removes itself.
 		if(StartupOptions.batchmode) {
+			enabled = false;
 			Destroy(this);
 			return;
 		}

@@ -59,9 +59,17 @@ public class SceneTests : IDisposable
 	public void DedicatedServerHostsAndWaitsForPlayers()
 	{
 		CommandLine("-batchmode", "-config", "SERVER_AUTOSTART_LAN 1");
-		SceneBuilder.Build();
-		Frames(10);
+		StringWriter log = new StringWriter();
+		TextWriter stdout = System.Console.Out;
+		System.Console.SetOut(log);
+		try
+		{
+			SceneBuilder.Build();
+			Frames(10);
+		}
+		finally { System.Console.SetOut(stdout); }
 
+		Assert.DoesNotContain("Exception", log.ToString());
 		Assert.True(uLink.Network.isServer);
 		Assert.InRange(uLink.Network.listenPort, 7100, 7104);
 		Assert.IsType<GameStateServerWaitingForPlayers>(Game.stateManager.fsm.currentState);

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -28,20 +27,11 @@ public class LocalizationTests
 	[Fact]
 	public void MissingIdIsReportedAndShownAsTheId()
 	{
-		TextWriter output = System.Console.Out;
-		StringWriter log = new StringWriter();
-		System.Console.SetOut(log);
-		try
-		{
-			LocalizedText text = MakeText("menumain/no_such_text");
+		LocalizedText text = null;
+		string log = SceneTests.Logged(() => text = MakeText("menumain/no_such_text"));
 
-			Assert.Equal("menumain/no_such_text", text.textMesh.text);
-			Assert.Contains("Missing text 'menumain/no_such_text'", log.ToString());
-			Assert.False(Localization.Exists("menumain/no_such_text"));
-		}
-		finally
-		{
-			System.Console.SetOut(output);
-		}
+		Assert.Equal("menumain/no_such_text", text.textMesh.text);
+		Assert.Contains("Missing text 'menumain/no_such_text'", log);
+		Assert.False(Localization.Exists("menumain/no_such_text"));
 	}
 }

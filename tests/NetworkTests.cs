@@ -220,12 +220,8 @@ public class NetworkTests : IDisposable
 	[Fact]
 	public void DedicatedServersFirstClientIsAdminTheSecondRestartsTheMatchAndOnlyTheAdminPicksTheMode()
 	{
-		StringWriter log = new StringWriter();
-		TextWriter stdout = System.Console.Out;
-		System.Console.SetOut(log);
-		try { FirstClientIsAdmin(); }
-		finally { System.Console.SetOut(stdout); }
-		Assert.Single(log.ToString().Split('\n'), line => line.Contains("Server set admin"));
+		string log = SceneTests.Logged(FirstClientIsAdmin);
+		Assert.Single(log.Split('\n'), line => line.Contains("Server set admin"));
 	}
 
 	void FirstClientIsAdmin()
@@ -274,10 +270,7 @@ public class NetworkTests : IDisposable
 	[Fact]
 	public void DirectJoinAfterAnOnlineJoinAsksTheServerForNoMode()
 	{
-		StringWriter log = new StringWriter();
-		TextWriter stdout = System.Console.Out;
-		System.Console.SetOut(log);
-		try
+		string log = SceneTests.Logged(() =>
 		{
 			int port = FreePort();
 			Peer instance = new Peer("-batchmode", "-uzoneport", port.ToString(), "-config", "INSTANCE_TIMEOUT 600");
@@ -292,9 +285,8 @@ public class NetworkTests : IDisposable
 			RunUntil(() => (string)client.Call("Car") == "Car", instance, client);
 			for (int i = 0; i < 10; i++)
 				foreach (Peer peer in new[] { instance, client }) peer.Call("Frame");
-		}
-		finally { System.Console.SetOut(stdout); }
-		Assert.DoesNotContain("Set initial game mode", log.ToString());
+		});
+		Assert.DoesNotContain("Set initial game mode", log);
 	}
 
 	// Who comes to a dedicated server's warm-up after the others have left drives at once.

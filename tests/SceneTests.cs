@@ -41,6 +41,19 @@ public class SceneTests : IDisposable
 			EngineStandIn.Frame(0.1f);
 	}
 
+	/// <summary>
+	/// Runs the steps and gives back what the engine logged meanwhile.
+	/// </summary>
+	internal static string Logged(Action run)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter stdout = System.Console.Out;
+		System.Console.SetOut(log);
+		try { run(); }
+		finally { System.Console.SetOut(stdout); }
+		return log.ToString();
+	}
+
 	[Fact]
 	public void ClientBootsToTheMainMenuAndReturnOnPlayEntersThePlayScreen()
 	{
@@ -59,17 +72,13 @@ public class SceneTests : IDisposable
 	public void DedicatedServerHostsAndWaitsForPlayers()
 	{
 		CommandLine("-batchmode", "-config", "SERVER_AUTOSTART_LAN 1");
-		StringWriter log = new StringWriter();
-		TextWriter stdout = System.Console.Out;
-		System.Console.SetOut(log);
-		try
+		string log = Logged(() =>
 		{
 			SceneBuilder.Build();
 			Frames(10);
-		}
-		finally { System.Console.SetOut(stdout); }
+		});
 
-		Assert.DoesNotContain("Exception", log.ToString());
+		Assert.DoesNotContain("Exception", log);
 		Assert.True(uLink.Network.isServer);
 		Assert.InRange(uLink.Network.listenPort, 7100, 7104);
 		Assert.IsType<GameStateServerWaitingForPlayers>(Game.stateManager.fsm.currentState);

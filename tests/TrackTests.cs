@@ -13,19 +13,6 @@ public class TrackTests
 		EngineStandIn.persistentDataPath = Path.Combine(Path.GetTempPath(), "track-tests");
 	}
 
-	/// <summary>
-	/// Runs the frames and gives back what the engine logged meanwhile.
-	/// </summary>
-	static string Logged(Action run)
-	{
-		StringWriter log = new StringWriter();
-		TextWriter stdout = System.Console.Out;
-		System.Console.SetOut(log);
-		try { run(); }
-		finally { System.Console.SetOut(stdout); }
-		return log.ToString();
-	}
-
 	static void LoadAndWait(System.Action load)
 	{
 		load();
@@ -195,7 +182,7 @@ public class TrackTests
 		Track.queue.RequestGenerated(0.4f, 0, 0, 100, tunnels);
 		Track.queue.RequestGenerated(0.8f, 0, 0, 35, tunnels);
 		// The guide lines are also drawn while each piece is built.
-		string log = Logged(TrackScene.BuildQueued);
+		string log = SceneTests.Logged(TrackScene.BuildQueued);
 
 		Assert.DoesNotContain("Exception", log);
 		Assert.Equal(2, Track.manager.trackElementCount);
@@ -252,7 +239,7 @@ public class TrackTests
 		Assert.Equal(1, boost.transform.childCount);
 
 		UnityEngine.Object.Destroy(car.gameObject);
-		string log = Logged(() => { EngineStandIn.Frame(0.1f); EngineStandIn.Frame(0.1f); });
+		string log = SceneTests.Logged(() => { EngineStandIn.Frame(0.1f); EngineStandIn.Frame(0.1f); });
 		Assert.DoesNotContain("Exception", log);
 		Assert.Equal(0, boost.transform.childCount);
 	}

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -188,17 +187,6 @@ public class VehicleTests
 		new GameObject("Icon").AddComponent<MiniMapIcon>();
 		Frames(0.1f);
 		Display.minimap = minimap;
-		TextWriter output = System.Console.Out;
-		StringWriter log = new StringWriter();
-		System.Console.SetOut(log);
-		try
-		{
-			Frames(0.1f);
-		}
-		finally
-		{
-			System.Console.SetOut(output);
-		}
-		Assert.DoesNotContain("Exception", log.ToString());
+		Assert.DoesNotContain("Exception", SceneTests.Logged(() => Frames(0.1f)));
 	}
 }
